@@ -100,7 +100,7 @@ namespace QuataTro.UI.LS2100
 				{
 					// DSP and online application code warnings use the normal control text color
 					// instead of red.
-					if (dlInfo.DspBootLoaderSelected || dlInfo.DspFirmwareDownloaded || dlInfo.DspParametersSelected)
+					if (dlInfo.DspBootLoaderSelected || dlInfo.DspFirmwareSelected || dlInfo.DspParametersSelected)
 					{
 						m_IntroLabel.Text = ComponentUIResources.DspDownloadCaveat;
 						m_IntroLabel.ForeColor = System.Drawing.SystemColors.ControlText;

@@ -387,7 +387,7 @@ namespace QuataTro.UI.LS2100
 			IErrorContext ec = cWnd.ErrorContext;
 			ec.ReportError(device.Location, ErrorType.Other, ComponentUIResources.DownloadStarted);
 
-			string downloadToIp = device.DeviceConnection.IPAddress;
+			string downloadToIp = Convert.ToString(device.DeviceConnection.IPAddress);
 
 			foreach (DownloadInfo[] infos in dl.DownloadInfo.Values) 
 			{
@@ -524,7 +524,7 @@ namespace QuataTro.UI.LS2100
 				// A reboot is requested with the application code when offline code is needed, or
 				// when base load or firmware was downloaded or selected in this run. New base load
 				// or firmware therefore only takes effect through this reboot.
-				rebootWithFirmware = devDLInfos[i].NeedsOfflineAppCode == ControllerAttributes.NeedsDownload.Yes ||
+				rebootWithFirmware = devDLInfos[i].NeedsOfflineAppCode == NeedsDownloadState.Yes ||
 					devDLInfos[i].BaseLoadDownLoaded || devDLInfos[i].FirmwareDownloaded; //because of min i/o app code
 				rebootWithFirmware |= devDLInfos[i].FirmwareSelected;
 

@@ -37,6 +37,7 @@ namespace QuataTro.UI.LS2100 {
 		private System.Windows.Forms.TabControl m_TabControl;
 		private System.Windows.Forms.TabPage m_GeneralTab;
 		protected string m_sDiagramRoot = "";
+		private bool m_NeverConnected = true;
 		private CommandRouter m_CommandRouter;
 		private System.Windows.Forms.ToolBarButton m_Save;
 		private System.Windows.Forms.ImageList m_ToolbarImageList;

@@ -186,6 +186,24 @@ namespace QuataTro.UI.LS2100
 
         void LoadSummaryView()
         {
+            // The summary belongs to the device node only; any other node keeps its own view.
+            if (m_Device == null || m_GenTreeView.SelectedNode == null || !(m_GenTreeView.SelectedNode.Tag is ILS2100Device))
+                return;
+
+            CloseDetailView();
+
+            bool online = m_Device.DeviceConnection != null && m_Device.DeviceConnection.IsConnected;
+            TextBox summary = new TextBox();
+            summary.Multiline = true;
+            summary.ReadOnly = true;
+            summary.Text = GlobalResources.Name + ": " + m_Device.Name + Environment.NewLine +
+                "Product Version: " + m_Device.ProductVersion + Environment.NewLine +
+                "Online: " + (online ? GlobalResources.Yes : GlobalResources.No);
+
+            DetailView = summary;
+            DetailView.Parent = m_RightPanel;
+            m_RightPanel.Controls.Add(DetailView);
+            DetailView.Dock = System.Windows.Forms.DockStyle.Fill;
         }
 
 		#region Component Designer generated code
@@ -369,7 +387,8 @@ namespace QuataTro.UI.LS2100
 				// The attribute table replaces the detail view, or a protected notice is shown
 				// instead when ModifyData access is denied.
 				IVariableDataGrid attribGrid = SelectVariableDataGrid(((IUserAttributeList)m_Device.DeviceAttributes).Symbols, m_Device.DeviceAttributes);
-                attribGrid.ValueChanged += new PropertyEditorValueChangedHandler(OnAttributeValueChanged);
+                if (attribGrid != null)
+                    attribGrid.ValueChanged += new PropertyEditorValueChangedHandler(OnAttributeValueChanged);
                 m_DevicePropertyGrid.SelectedObject = dataObjectProxy;
             }
             else if (selTag is IRequisitionInfo)
@@ -449,7 +468,7 @@ namespace QuataTro.UI.LS2100
             if (attribList != null)
             {
                 // Without ModifyData access no grid is made and null is returned; the caller hooks
-                // ValueChanged on this result.
+                // ValueChanged only on a grid.
                 if(attribList.Protection.CanAccess(QuataTro.Automation.AccessRight.ModifyData))
                 {
                     IUserAttributeList userAttribList = container as IUserAttributeList;
@@ -794,17 +813,17 @@ namespace QuataTro.UI.LS2100
 
                 // The warning is only given when the current address is known to be reachable; if
                 // it is already unreachable or unknown, nothing is lost by the change.
-                if (IPAddressEx.IsAddressReachable(oldAddress, subnet, gateway) == Tristate.TRISTATE_TRUE)
+                if (IPAddressEx.IsAddressReachable(oldAddress, subnet, gateway) == Tristate.True)
                 {
                     string messageMatch = null;
                     // Two results give a warning: the new address is known to be unreachable, or
                     // reachability cannot be decided.
-                    if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.TRISTATE_FALSE)
+                    if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.False)
                     {
                         messageMatch = string.Format(ComponentUIResources.NewAddressNotReachable, newValue, subnet);
                     }
 
-                    else if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.TRISTATE_UNKNOWN)
+                    else if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.Unknown)
                     {
                         messageMatch = string.Format(ComponentUIResources.NewAddressMayNotBeNotReachable, newValue, subnet);
                     }

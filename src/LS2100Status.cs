@@ -1165,6 +1165,10 @@ namespace QuataTro.UI.LS2100
                             }
                             break;
 
+                        case "ControllerReasonCode_R":
+                            m_ReasonCode_R = (int)sample.ToInt64(0);
+                            break;
+
                         case "L3Diag_R":
                             if (m_HeartBeat_R_OK == HeartBeatState.Incrementing)
                             {

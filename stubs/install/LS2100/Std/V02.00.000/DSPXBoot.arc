@@ -1,0 +1,1 @@
+LS2100 DSP boot monitor V01.10 (stand-in data).
