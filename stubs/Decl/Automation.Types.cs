@@ -23,6 +23,11 @@ namespace QuataTro.Automation
 		{
 			return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(m_Seconds).ToLocalTime();
 		}
+
+		public override string ToString()
+		{
+			return m_Seconds == 0 ? "0" : ToLocalDateTime().ToString();
+		}
 	}
 
 	/// <summary>
