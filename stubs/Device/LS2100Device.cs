@@ -65,7 +65,7 @@ namespace QuataTro.Automation
 			m_Egd = new EgdConfiguration(this);
 		}
 
-		#region Properties (Name, Redundancy and CommType are edited in the General tab)
+		#region Properties (Name, Description, Redundancy and CommType are edited in the General tab)
 
 		/// <summary>Renaming moves the device folder.</summary>
 		public string Name
@@ -93,6 +93,7 @@ namespace QuataTro.Automation
 		public string Description
 		{
 			get { return m_Description; }
+			set { m_Description = value ?? ""; }
 		}
 
 		public string ProductVersion

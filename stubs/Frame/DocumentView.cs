@@ -367,7 +367,7 @@ namespace QuataTro.DocumentView
 		/// <summary>Raised after UpdateAllViews has notified the views (the frame's status tab follows it).</summary>
 		internal event ViewsUpdatedHandler ViewsUpdated;
 
-		public Workspace(ISystem sys)
+		public Workspace(ISystem sys) : this()
 		{
 			m_Sys = sys;
 			s_Current = this;
@@ -376,6 +376,14 @@ namespace QuataTro.DocumentView
 		/// <summary>A frame's own document; it is not the current workspace.</summary>
 		internal Workspace()
 		{
+			m_CTS.OnUndo += new ChangeTrackingEventHandler(OnUndoRedo);
+			m_CTS.OnRedo += new ChangeTrackingEventHandler(OnUndoRedo);
+		}
+
+		/// <summary>An undone or redone change is shown by every view.</summary>
+		private void OnUndoRedo(object sender, ChangeTrackingEventArgs e)
+		{
+			UpdateAllViews(this, e.Record, UpdateFlag.ComponentChanged);
 		}
 
 		/// <summary>The last workspace created.</summary>

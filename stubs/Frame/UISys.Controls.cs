@@ -191,6 +191,17 @@ namespace QuataTro.UI.Sys
 				RefreshLog();
 		}
 
+		/// <summary>
+		/// Sizes the pages before their children load (Mono would size them later), so the status
+		/// tab's child lays out its columns to the real width, as in the host.
+		/// </summary>
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			foreach (TabPage page in TabPages)
+				page.Bounds = DisplayRectangle;
+		}
+
 		/// <summary>Appends the messages not yet listed.</summary>
 		private void RefreshLog()
 		{

@@ -10,7 +10,7 @@ namespace QuataTro.Util
 	/// <summary>Layout helpers shared by the small dialogs in this folder.</summary>
 	internal static class DialogButtons
 	{
-		/// <summary>Adds OK (and Cancel) at the bottom right; they close the dialog with their result.</summary>
+		/// <summary>Adds OK (and Cancel) at the bottom right; they close the dialog with their result (OK also closes a non-modal window).</summary>
 		public static void AddOkCancel(Form form, bool withCancel)
 		{
 			Size client = form.ClientSize;
@@ -19,6 +19,8 @@ namespace QuataTro.Util
 			ok.DialogResult = DialogResult.OK;
 			ok.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			ok.SetBounds(client.Width - (withCancel ? 168 : 87), client.Height - 35, 75, 23);
+			// A window shown with Show (a report) is not closed by DialogResult; OK closes it.
+			ok.Click += delegate { if (!form.Modal) form.Close(); };
 			form.Controls.Add(ok);
 			form.AcceptButton = ok;
 			form.CancelButton = ok;

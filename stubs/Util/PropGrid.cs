@@ -14,8 +14,9 @@ using QuataTro.DocumentView;
 namespace QuataTro.Util
 {
 	/// <summary>
-	/// Shows an object's properties in a PropertyGrid: the public properties of the given type
-	/// (an interface with its base interfaces, or a class), named from the resources with
+	/// Shows an object's properties in a PropertyGrid: the public properties of simple types (text,
+	/// numbers, enums, revisions, addresses) of the given type (an interface with its base
+	/// interfaces, or a class) and of the object's own class, named from the resources with
 	/// "&lt;TypeName&gt;&lt;Property&gt;DisplayName" (also Category and Description), falling back to the
 	/// property name. A property is read-only when the object has no setter for it. Edits raise
 	/// ValueChanging first (dataObject is passed as a one-element object[]) and are recorded in the
@@ -104,12 +105,17 @@ namespace QuataTro.Util
 			return result;
 		}
 
-		/// <summary>The display text of a property: "&lt;TypeName&gt;&lt;Property&gt;&lt;suffix&gt;" for the declaring type, then for type.</summary>
+		/// <summary>The display text of a property: "&lt;TypeName&gt;&lt;Property&gt;&lt;suffix&gt;" for the declaring type, then for type, then for the declaring type's interfaces.</summary>
 		internal static string PropertyText(ResourceManager resources, Type type, PropertyInfo info, string suffix)
 		{
 			string text = GetText(resources, info.DeclaringType.Name + info.Name + suffix);
 			if (text == null && info.DeclaringType != type)
 				text = GetText(resources, type.Name + info.Name + suffix);
+			foreach (Type iface in info.DeclaringType.GetInterfaces())
+			{
+				if (text == null)
+					text = GetText(resources, iface.Name + info.Name + suffix);
+			}
 			return text;
 		}
 
@@ -140,6 +146,32 @@ namespace QuataTro.Util
 			{
 				ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
 			}
+		}
+
+		/// <summary>True for the types a property grid row shows as text: primitives, enums, strings, revisions and addresses.</summary>
+		internal static bool IsSimple(Type type)
+		{
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) ||
+				type == typeof(QuataTro.Automation.TimeType) || type == typeof(IPAddress);
+		}
+
+		/// <summary>
+		/// The rows of the grid: the simple properties of the given type, then those of the object's
+		/// own class that the type does not declare.
+		/// </summary>
+		private List<PropertyInfo> GridProperties()
+		{
+			List<PropertyInfo> result = PublicProperties(m_Type);
+			if (m_DataObject != null && m_DataObject.GetType() != m_Type)
+			{
+				foreach (PropertyInfo info in PublicProperties(m_DataObject.GetType()))
+				{
+					if (!result.Exists(delegate(PropertyInfo p) { return p.Name == info.Name; }))
+						result.Add(info);
+				}
+			}
+			result.RemoveAll(delegate(PropertyInfo p) { return !IsSimple(p.PropertyType); });
+			return result;
 		}
 
 		/// <summary>The converter for a property type; IPAddress converts with IPAddress.Parse.</summary>
@@ -183,7 +215,7 @@ namespace QuataTro.Util
 		{
 			List<PropertyDescriptor> list = new List<PropertyDescriptor>();
 			List<PropertyInfo> exclude = m_OptionsKeys ? PublicProperties(typeof(OptionsData)) : new List<PropertyInfo>();
-			foreach (PropertyInfo info in PublicProperties(m_Type))
+			foreach (PropertyInfo info in GridProperties())
 			{
 				if (exclude.Exists(delegate(PropertyInfo p) { return p.Name == info.Name; }))
 					continue;
