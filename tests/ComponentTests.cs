@@ -9,7 +9,6 @@ using Xunit;
 namespace LS2100.Tests
 {
 	/// <summary>The creation wizard (new device) and the proxy the host's tree uses (connect, load, viewer).</summary>
-	[Collection("Workspace.Current")]
 	public class ComponentTests
 	{
 		[Fact]
@@ -210,11 +209,5 @@ namespace LS2100.Tests
 			}
 			return null;
 		}
-	}
-
-	/// <summary>Tests that read Workspace.Current (the proxy's Sys) run alone, after the others.</summary>
-	[CollectionDefinition("Workspace.Current", DisableParallelization = true)]
-	public class WorkspaceCurrentCollection
-	{
 	}
 }

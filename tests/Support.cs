@@ -5,6 +5,10 @@ using System.Reflection;
 using System.Windows.Forms;
 using QuataTro.Automation;
 using QuataTro.DocumentView;
+using Xunit;
+
+// WinForms under Mono and the modal-window answering below need one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LS2100.Tests
 {
