@@ -411,7 +411,8 @@ namespace QuataTro.UI.LS2100
 			DownloadInfo[] devDLInfos = dl.DownloadInfo[device];
 
 			DownloadController(device, ec, devDLInfos);
-			DownloadDspxControllers(device, ec, devDLInfos);
+			if (m_DownloadInProgress)
+				DownloadDspxControllers(device, ec, devDLInfos);
 
 			hpTimer.Stop();	
 

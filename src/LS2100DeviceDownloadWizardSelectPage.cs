@@ -1199,6 +1199,7 @@ namespace QuataTro.UI.LS2100
 			di.NeedsDspBootLoader = NeedsDownloadState.NoMatchingFilesFound;
 			di.NeedsDspFirmware = NeedsDownloadState.NoMatchingFilesFound;
 			di.NeedsDspParameters = NeedsDownloadState.NoMatchingFilesFound;
+			di.DspBootLoaderSelected = di.DspFirmwareSelected = di.DspParametersSelected = false;
 
 			// get enclosing wizard and frame
 			LS2100DownloadWizard wizard = this.m_Wizard as LS2100DownloadWizard;

@@ -43,7 +43,7 @@ namespace QuataTro.Util
 		public static string PowerUp { get { return "Power Up"; } }
 		public static string ProgramMode { get { return "Program Mode"; } }
 		public static string Ready { get { return "Ready"; } }
-		public static string RebootRequired { get { return "(reboot required)"; } }
+		public static string RebootRequired { get { return "reboot required"; } }
 		public static string References { get { return "References"; } }
 		public static string ReqInfo { get { return "Requisition Information"; } }
 		public static string ResetController { get { return "Resetting controller {0}."; } }

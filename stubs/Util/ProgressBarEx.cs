@@ -8,7 +8,7 @@ namespace QuataTro.Util
 {
 	/// <summary>
 	/// A progress bar drawn with a gradient, optional border and progress text. Updates from other
-	/// threads are posted to the control's thread.
+	/// threads are posted to the control's thread. An empty colour (the designer's "not set") keeps the default.
 	/// </summary>
 	public class ProgressBarEx : Control
 	{
@@ -69,17 +69,17 @@ namespace QuataTro.Util
 
 		public Color GradientEndColor
 		{
-			set { m_EndColor = value; Invalidate(); }
+			set { if (!value.IsEmpty) m_EndColor = value; Invalidate(); }
 		}
 
 		public Color GradientMiddleColor
 		{
-			set { m_MiddleColor = value; Invalidate(); }
+			set { if (!value.IsEmpty) m_MiddleColor = value; Invalidate(); }
 		}
 
 		public Color GradientStartColor
 		{
-			set { m_StartColor = value; Invalidate(); }
+			set { if (!value.IsEmpty) m_StartColor = value; Invalidate(); }
 		}
 
 		/// <summary>Text shown in front of the percentage.</summary>
@@ -90,12 +90,12 @@ namespace QuataTro.Util
 
 		public Color ProgressTextColor
 		{
-			set { m_TextColor = value; Invalidate(); }
+			set { if (!value.IsEmpty) m_TextColor = value; Invalidate(); }
 		}
 
 		public Color ProgressTextHiglightColor
 		{
-			set { m_TextHighlightColor = value; Invalidate(); }
+			set { if (!value.IsEmpty) m_TextHighlightColor = value; Invalidate(); }
 		}
 
 		public bool ShowProgressText

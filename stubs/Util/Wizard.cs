@@ -114,7 +114,8 @@ namespace QuataTro.Util
 			if (page.m_Wizard == null)
 				page.m_Wizard = this;
 			page.Visible = false;
-			page.Dock = DockStyle.Fill;
+			// A page keeps its designed size: its controls are laid out (and anchored) for it.
+			page.Location = Point.Empty;
 			m_Pages.Add(page);
 			m_PagePanel.Controls.Add(page);
 		}
