@@ -101,13 +101,4 @@ namespace QuataTro.UI.Controller
 		#endregion
 	}
 
-	/// <summary>Names of controller attributes.</summary>
-	public class ControllerAttributes
-	{
-		/// <summary>Another name for the NeedsDownloadState values.</summary>
-		public static class NeedsDownload
-		{
-			public const NeedsDownloadState Yes = NeedsDownloadState.Yes;
-		}
-	}
 }
