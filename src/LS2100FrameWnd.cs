@@ -479,14 +479,14 @@ namespace QuataTro.UI.LS2100 {
 			// 
 			// menuItem3
 			// 
-			this.m_CommandRouter.SetCmdTag(this.menuItem3, "");
+			this.m_CommandRouter.SetCmdTag(this.menuItem3, "GoBack");
 			this.menuItem3.Index = 0;
 			this.menuItem3.Shortcut = System.Windows.Forms.Shortcut.CtrlF3;
 			this.menuItem3.Text = "Go Back";
 			// 
 			// menuItem4
 			// 
-			this.m_CommandRouter.SetCmdTag(this.menuItem4, "");
+			this.m_CommandRouter.SetCmdTag(this.menuItem4, "GoForward");
 			this.menuItem4.Index = 1;
 			this.menuItem4.Shortcut = System.Windows.Forms.Shortcut.CtrlF4;
 			this.menuItem4.Text = "Go Forward";

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace LS2100.Tests
 {
+	[Collection("LS2100 options")]
 	public class OptionsTests
 	{
 		[Fact]

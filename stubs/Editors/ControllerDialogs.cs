@@ -355,7 +355,7 @@ namespace QuataTro.UI.Controller
 
 	#region ControllerSetTimeDialog
 
-	/// <summary>Shows this PC's time; Set writes it to the controller of the frame's device.</summary>
+	/// <summary>Shows this PC's time and the controller's; Set writes the PC's time to the controller of the frame's device.</summary>
 	public class ControllerSetTimeDialog : Form
 	{
 		private ILS2100Device m_Device;
@@ -406,7 +406,9 @@ namespace QuataTro.UI.Controller
 
 		private void ShowTime()
 		{
-			m_Time.Text = "This PC's time: " + DateTime.Now.ToString();
+			ControllerState state = m_Device == null ? null : ControllerState.Open(m_Device);
+			m_Time.Text = "This PC's time: " + DateTime.Now.ToString() + Environment.NewLine + "Controller time: " + (state == null ? "(no controller answers)"
+				: new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(state.ControllerTimeSeconds).ToLocalTime().ToString());
 		}
 
 		/// <summary>What Set does: writes the current time (Unix seconds) to the controller and

@@ -172,10 +172,12 @@ namespace QuataTro.UI.Dsp
 			return Select(loc.IDTypeName(level) + ":" + loc.IDInstanceName(level));
 		}
 
+		/// <summary>The selected row's location, else the first row's (so that going back returns to this tab).</summary>
 		public ILocatable CurrentLocation
 		{
 			get {
-				string segment = m_List.SelectedItems.Count > 0 ? (string)m_List.SelectedItems[0].Tag : null;
+				string segment = m_List.SelectedItems.Count > 0 ? (string)m_List.SelectedItems[0].Tag
+					: m_List.Items.Count > 0 ? (string)m_List.Items[0].Tag : null;
 				return EditorHelp.Location(m_Device, segment);
 			}
 		}

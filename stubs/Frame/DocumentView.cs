@@ -66,6 +66,7 @@ namespace QuataTro.DocumentView
 	/// <summary>
 	/// Routes menu item clicks and toolbar button clicks to the handlers registered for their
 	/// command tag. Update handlers run when a menu pops up and, for toolbar buttons, on a timer.
+	/// Items whose command has no handler, and menu commands without a tag, are shown disabled.
 	/// </summary>
 	public class CommandRouter : Component
 	{
@@ -73,6 +74,7 @@ namespace QuataTro.DocumentView
 
 		private Dictionary<string, UICommand> m_Commands = new Dictionary<string, UICommand>();
 		private Dictionary<object, UICommand> m_ItemCommands = new Dictionary<object, UICommand>();
+		private HashSet<MenuItem> m_Untagged = new HashSet<MenuItem>();
 		private Timer m_Timer;
 		private object m_Host;
 		private bool m_UpdateInvisibleItems;
@@ -121,7 +123,11 @@ namespace QuataTro.DocumentView
 				menuItem.Popup += new EventHandler(OnMenuPopup);
 			}
 			if (string.IsNullOrEmpty(tag))
+			{
+				if (menuItem != null)
+					m_Untagged.Add(menuItem);
 				return;
+			}
 			UICommand cmd = GetCommand(tag);
 			cmd.m_Items.Add(item);
 			m_ItemCommands[item] = cmd;
@@ -164,6 +170,11 @@ namespace QuataTro.DocumentView
 
 		private void Update(UICommand cmd)
 		{
+			if (cmd.m_Execute == null)
+			{
+				cmd.Enabled = false;
+				return;
+			}
 			if (cmd.m_Update == null)
 				return;
 			if (!m_UpdateInvisibleItems)
@@ -198,6 +209,8 @@ namespace QuataTro.DocumentView
 				UICommand cmd;
 				if (m_ItemCommands.TryGetValue(child, out cmd))
 					Update(cmd);
+				else if (m_Untagged.Contains(child) && child.MenuItems.Count == 0 && child.Text != "-")
+					child.Enabled = false;
 			}
 		}
 
@@ -367,7 +380,7 @@ namespace QuataTro.DocumentView
 		/// <summary>Raised after UpdateAllViews has notified the views (the frame's status tab follows it).</summary>
 		internal event ViewsUpdatedHandler ViewsUpdated;
 
-		public Workspace(ISystem sys)
+		public Workspace(ISystem sys) : this()
 		{
 			m_Sys = sys;
 			s_Current = this;
@@ -376,6 +389,14 @@ namespace QuataTro.DocumentView
 		/// <summary>A frame's own document; it is not the current workspace.</summary>
 		internal Workspace()
 		{
+			m_CTS.OnUndo += new ChangeTrackingEventHandler(OnUndoRedo);
+			m_CTS.OnRedo += new ChangeTrackingEventHandler(OnUndoRedo);
+		}
+
+		/// <summary>The views show the value that undo or redo set.</summary>
+		private void OnUndoRedo(object sender, ChangeTrackingEventArgs e)
+		{
+			UpdateAllViews(this, null, UpdateFlag.ComponentChanged);
 		}
 
 		/// <summary>The last workspace created.</summary>

@@ -10,13 +10,14 @@ namespace QuataTro.Util
 	/// <summary>Layout helpers shared by the small dialogs in this folder.</summary>
 	internal static class DialogButtons
 	{
-		/// <summary>Adds OK (and Cancel) at the bottom right; they close the dialog with their result.</summary>
+		/// <summary>Adds OK (and Cancel) at the bottom right; they close the dialog with their result, or the window when it is not modal.</summary>
 		public static void AddOkCancel(Form form, bool withCancel)
 		{
 			Size client = form.ClientSize;
 			Button ok = new Button();
 			ok.Text = "OK";
 			ok.DialogResult = DialogResult.OK;
+			ok.Click += delegate { if (!form.Modal) form.Close(); };
 			ok.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			ok.SetBounds(client.Width - (withCancel ? 168 : 87), client.Height - 35, 75, 23);
 			form.Controls.Add(ok);
@@ -27,6 +28,7 @@ namespace QuataTro.Util
 				Button cancel = new Button();
 				cancel.Text = "Cancel";
 				cancel.DialogResult = DialogResult.Cancel;
+				cancel.Click += delegate { if (!form.Modal) form.Close(); };
 				cancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 				cancel.SetBounds(client.Width - 87, client.Height - 35, 75, 23);
 				form.Controls.Add(cancel);
@@ -205,7 +207,7 @@ namespace QuataTro.Util
 			ClientSize = new Size(320, 110);
 			DialogButtons.AddLabel(this, productName, 16).Font = new Font(Font, FontStyle.Bold);
 			if (showVersion)
-				DialogButtons.AddLabel(this, "Version " + Application.ProductVersion, 40);
+				DialogButtons.AddLabel(this, "Version " + Application.ProductVersion.Split('+')[0], 40); // without the build's source revision
 			if (showLicense)
 				DialogButtons.AddLabel(this, "Licensed for use with the LS2100 controller.", 60);
 			DialogButtons.AddOkCancel(this, false);
@@ -219,11 +221,13 @@ namespace QuataTro.Util
 
 		public TextEditor()
 		{
-			ClientSize = new Size(420, 260);
+			ClientSize = new Size(640, 320);
 			m_Text = new TextBox();
 			m_Text.Multiline = true;
-			m_Text.ScrollBars = ScrollBars.Vertical;
-			m_Text.SetBounds(8, 8, 404, 206);
+			m_Text.ScrollBars = ScrollBars.Both;
+			m_Text.WordWrap = false;
+			m_Text.Font = new Font(FontFamily.GenericMonospace, 9f); // the reports line up columns
+			m_Text.SetBounds(8, 8, 624, 266);
 			m_Text.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			Controls.Add(m_Text);
 			DialogButtons.AddOkCancel(this, false);

@@ -146,6 +146,8 @@ namespace QuataTro.Util
 			labelTitle.Text = page.Title;
 
 			bool last = IsLastPage(page);
+			// Finish takes Next's place (layout does not move the hidden one when the form is resized).
+			m_FinishButton.Bounds = m_NextButton.Bounds;
 			m_FinishButton.Visible = last;
 			m_NextButton.Visible = !last;
 			NextOrFinishButton.Enabled = true;
