@@ -422,6 +422,7 @@ namespace QuataTro.UI.Controller
 			using (OpenFileDialog dialog = new OpenFileDialog())
 			{
 				dialog.Filter = "Device files (device.xml)|device.xml|XML files (*.xml)|*.xml";
+				dialog.InitialDirectory = Path.GetDirectoryName(device.WorkingDirectory); // the system's folder
 				if (dialog.ShowDialog(this) != DialogResult.OK)
 					return;
 				other = dialog.FileName;
