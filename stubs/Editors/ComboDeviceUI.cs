@@ -73,12 +73,6 @@ namespace QuataTro.UI.ComboDeviceUI
 			}
 		}
 
-		/// <summary>True when Reset can send a reset (active faults over a live connection).</summary>
-		public bool CanReset
-		{
-			get { return m_ActiveFaults && m_Reset.Enabled; }
-		}
-
 		/// <summary>The controller's answer to the last Reset.</summary>
 		public string Status
 		{

@@ -14,12 +14,11 @@ namespace QuataTro.UI.Controller
 	#region DdrEditControl
 
 	/// <summary>The DDR tab: the device name and the revision of its dynamic data recorders.</summary>
-	public class DdrEditControl : BaseEditControl, IView
+	public class DdrEditControl : BaseEditControl
 	{
 		private Label m_Label;
 		private DdrList m_DdrList;
 		private ILS2100Device m_Device;
-		private IDocument m_Document;
 
 		public DdrEditControl()
 		{
@@ -71,30 +70,12 @@ namespace QuataTro.UI.Controller
 			get { return EditorHelp.Location(m_Device, "DDRs:DDRs"); }
 		}
 
-		#region IView Members
-
-		public IDocument Document
-		{
-			get { return m_Document; }
-			set { m_Document = value; }
-		}
-
-		public void OnUpdate(object sender, object hint, Enum flags)
+		public override void OnUpdate(object sender, object hint, Enum flags)
 		{
 			if (EditorHelp.IsRefresh(flags)) {
 				ShowInfo();
 			}
 		}
-
-		bool IView.Close()
-		{
-			if (m_Document != null) {
-				m_Document.Views.Remove(this);
-			}
-			return true;
-		}
-
-		#endregion
 	}
 
 	#endregion
@@ -129,12 +110,6 @@ namespace QuataTro.UI.Controller
 		{
 			get { return m_HostNames; }
 			set { m_HostNames = value ?? new string[0]; ShowDiagnostics(); }
-		}
-
-		/// <summary>The tabs shown, one per host name; each holds a read-only text box.</summary>
-		public TabControl Tabs
-		{
-			get { return m_Tabs; }
 		}
 
 		private void ShowDiagnostics()
@@ -258,12 +233,6 @@ namespace QuataTro.UI.Controller
 		public ListBox Commands
 		{
 			get { return m_Commands; }
-		}
-
-		/// <summary>The result text of the last Run.</summary>
-		public string Result
-		{
-			get { return m_Result.Text; }
 		}
 
 		/// <summary>Runs the selected command: the controller answers with the value it holds

@@ -12,11 +12,10 @@ using QuataTro.UI.Sys;
 namespace QuataTro.UI.SoftwareTree
 {
 	/// <summary>The Software tab: the device's programs in a tree.</summary>
-	public class SoftwareControl : UserControl, IVectorableUI, IView
+	public class SoftwareControl : BaseEditControl
 	{
 		private TreeView m_Tree;
 		private object m_Target;
-		private IDocument m_Document;
 		private string m_Prefix;
 
 		public SoftwareControl()
@@ -55,7 +54,7 @@ namespace QuataTro.UI.SoftwareTree
 
 		/// <summary>Selects the program named by the locator's segment at level; the segments
 		/// before it are kept as the prefix of CurrentLocation.</summary>
-		public bool NavigateTo(Locator loc, int level)
+		public override bool NavigateTo(Locator loc, int level)
 		{
 			if (loc == null || level < 0 || level >= loc.Count) {
 				return false;
@@ -77,7 +76,7 @@ namespace QuataTro.UI.SoftwareTree
 
 		/// <summary>"prefix/Program:name" of the selected program, the prefix alone when none
 		/// is selected; null before any navigation.</summary>
-		public ILocatable CurrentLocation
+		public override ILocatable CurrentLocation
 		{
 			get {
 				if (m_Prefix == null) {
@@ -87,28 +86,6 @@ namespace QuataTro.UI.SoftwareTree
 				return new Locator(text) as ILocatable;
 			}
 		}
-
-		#region IView Members
-
-		public IDocument Document
-		{
-			get { return m_Document; }
-			set { m_Document = value; }
-		}
-
-		public void OnUpdate(object sender, object hint, Enum flags)
-		{
-		}
-
-		bool IView.Close()
-		{
-			if (m_Document != null) {
-				m_Document.Views.Remove(this);
-			}
-			return true;
-		}
-
-		#endregion
 	}
 }
 
@@ -116,11 +93,10 @@ namespace QuataTro.UI.ModbusSlaveUI
 {
 	/// <summary>The Modbus slave tab: the device's name and its Modbus slave settings (an LS2100
 	/// device has none).</summary>
-	public class ModbusSlaveControl : BaseEditControl, IView
+	public class ModbusSlaveControl : BaseEditControl
 	{
 		private Label m_Label;
 		private ILS2100Device m_Device;
-		private IDocument m_Document;
 
 		public ModbusSlaveControl()
 		{
@@ -158,41 +134,22 @@ namespace QuataTro.UI.ModbusSlaveUI
 			get { return EditorHelp.Location(m_Device, "ModbusSlave:ModbusSlave"); }
 		}
 
-		#region IView Members
-
-		public IDocument Document
-		{
-			get { return m_Document; }
-			set { m_Document = value; }
-		}
-
-		public void OnUpdate(object sender, object hint, Enum flags)
+		public override void OnUpdate(object sender, object hint, Enum flags)
 		{
 			if (EditorHelp.IsRefresh(flags)) {
 				ShowInfo();
 			}
 		}
-
-		bool IView.Close()
-		{
-			if (m_Document != null) {
-				m_Document.Views.Remove(this);
-			}
-			return true;
-		}
-
-		#endregion
 	}
 }
 
 namespace QuataTro.UI.Protocol
 {
 	/// <summary>The EGD tab: the device's network adapters (number, network, addresses).</summary>
-	public class ProtocolEditControl : UserControl, IView
+	public class ProtocolEditControl : BaseEditControl
 	{
 		private ListView m_List;
 		private ILS2100Device m_Device;
-		private IDocument m_Document;
 		private IWorkspace m_Workspace;
 		private Control m_DetailView;
 		private Control m_UndefDetailView;
@@ -286,29 +243,11 @@ namespace QuataTro.UI.Protocol
 			m_List.EndUpdate();
 		}
 
-		#region IView Members
-
-		public IDocument Document
-		{
-			get { return m_Document; }
-			set { m_Document = value; }
-		}
-
-		public void OnUpdate(object sender, object hint, Enum flags)
+		public override void OnUpdate(object sender, object hint, Enum flags)
 		{
 			if (EditorHelp.IsRefresh(flags)) {
 				ShowAdapters();
 			}
 		}
-
-		bool IView.Close()
-		{
-			if (m_Document != null) {
-				m_Document.Views.Remove(this);
-			}
-			return true;
-		}
-
-		#endregion
 	}
 }

@@ -16,22 +16,15 @@ namespace QuataTro.UI.Dsp
 	public class DspMetaViewHost
 	{
 		private IDocument m_Document;
-		private bool m_Flag;
 
 		public DspMetaViewHost(IDocument document, bool flag = true)
 		{
 			m_Document = document;
-			m_Flag = flag;
 		}
 
 		public IDocument Document
 		{
 			get { return m_Document; }
-		}
-
-		public bool Flag
-		{
-			get { return m_Flag; }
 		}
 	}
 
@@ -103,11 +96,10 @@ namespace QuataTro.UI.Dsp
 	#region ParameterSettingsControl
 
 	/// <summary>The Settings tab: the DSP parameters and variables of the device in a list.</summary>
-	public class ParameterSettingsControl : UserControl, IVectorableUI, IView
+	public class ParameterSettingsControl : BaseEditControl
 	{
 		private ListView m_List;
 		private ILS2100Device m_Device;
-		private IDocument m_Document;
 
 		public ParameterSettingsControl()
 		{
@@ -119,12 +111,6 @@ namespace QuataTro.UI.Dsp
 		public ListView ListView
 		{
 			get { return m_List; }
-		}
-
-		public IDocument Document
-		{
-			get { return m_Document; }
-			set { m_Document = value; }
 		}
 
 		public void Init(ILS2100Device device)
@@ -164,7 +150,7 @@ namespace QuataTro.UI.Dsp
 		}
 
 		/// <summary>Selects the parameter or variable named by the locator's segment at level.</summary>
-		public bool NavigateTo(Locator loc, int level)
+		public override bool NavigateTo(Locator loc, int level)
 		{
 			if (loc == null || level < 0 || level >= loc.Count) {
 				return false;
@@ -173,7 +159,7 @@ namespace QuataTro.UI.Dsp
 		}
 
 		/// <summary>The selected row's location, else the first row's (so that going back returns to this tab).</summary>
-		public ILocatable CurrentLocation
+		public override ILocatable CurrentLocation
 		{
 			get {
 				string segment = m_List.SelectedItems.Count > 0 ? (string)m_List.SelectedItems[0].Tag
@@ -182,19 +168,11 @@ namespace QuataTro.UI.Dsp
 			}
 		}
 
-		public void OnUpdate(object sender, object hint, Enum flags)
+		public override void OnUpdate(object sender, object hint, Enum flags)
 		{
 			if (EditorHelp.IsRefresh(flags)) {
 				Reload();
 			}
-		}
-
-		bool IView.Close()
-		{
-			if (m_Document != null) {
-				m_Document.Views.Remove(this);
-			}
-			return true;
 		}
 	}
 

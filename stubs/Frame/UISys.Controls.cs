@@ -14,8 +14,10 @@ namespace QuataTro.UI.Sys
 	#region BaseEditControl
 
 	/// <summary>Base of the editor controls shown in a frame's tabs.</summary>
-	public class BaseEditControl : UserControl, IVectorableUI
+	public class BaseEditControl : UserControl, IVectorableUI, IView
 	{
+		private IDocument m_Document;
+
 		public virtual bool NavigateTo(Locator loc, int level)
 		{
 			return false;
@@ -25,6 +27,28 @@ namespace QuataTro.UI.Sys
 		{
 			get { return null; }
 		}
+
+		#region IView Members
+
+		public IDocument Document
+		{
+			get { return m_Document; }
+			set { m_Document = value; }
+		}
+
+		public virtual void OnUpdate(object sender, object hint, Enum flags)
+		{
+		}
+
+		public bool Close()
+		{
+			if (m_Document != null) {
+				m_Document.Views.Remove(this);
+			}
+			return true;
+		}
+
+		#endregion
 	}
 
 	#endregion
