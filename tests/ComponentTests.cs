@@ -5,6 +5,7 @@ using QuataTro.Automation;
 using QuataTro.UI.LS2100;
 using QuataTro.Util;
 using Xunit;
+using static LS2100.Tests.Ui;
 
 namespace LS2100.Tests
 {
@@ -51,8 +52,8 @@ namespace LS2100.Tests
 			using (LS2100ComponentWizard wizard = new LS2100ComponentWizard(ts.Workspace))
 			{
 				wizard.Show(); // enters page 1: DoDataExchange(false)
-				LS2100ComponentWizardPage1 page1 = Find<LS2100ComponentWizardPage1>(wizard, null);
-				LS2100ComponentWizardPage2 page2 = Find<LS2100ComponentWizardPage2>(wizard, null);
+				LS2100ComponentWizardPage1 page1 = Find<LS2100ComponentWizardPage1>(wizard);
+				LS2100ComponentWizardPage2 page2 = Find<LS2100ComponentWizardPage2>(wizard);
 				TextBox name = Find<TextBox>(page1, "textBoxName");
 				ComboBox version = Find<ComboBox>(page1, "comboBoxVersion");
 				Assert.Equal("V02.00.000", version.Text);
@@ -107,7 +108,7 @@ namespace LS2100.Tests
 				using (ModalAnswer answer = new ModalAnswer(DialogResult.OK))
 				{
 					wizard.Show();
-					LS2100ComponentWizardPage1 page1 = Find<LS2100ComponentWizardPage1>(wizard, null);
+					LS2100ComponentWizardPage1 page1 = Find<LS2100ComponentWizardPage1>(wizard);
 					Find<TextBox>(page1, "textBoxName").Text = "Taken";
 					Assert.False(page1.DoDataExchange(true));
 					Assert.Null(wizard.Device);
@@ -195,19 +196,6 @@ namespace LS2100.Tests
 				Assert.Null(proxy.CreateViewer(null));
 				Assert.Contains(answer.Seen, s => s.Contains("not supported"));
 			}
-		}
-
-		private static T Find<T>(Control parent, string name) where T : Control
-		{
-			foreach (Control child in parent.Controls)
-			{
-				if (child is T && (name == null || child.Name == name))
-					return (T)child;
-				T found = Find<T>(child, name);
-				if (found != null)
-					return found;
-			}
-			return null;
 		}
 	}
 }

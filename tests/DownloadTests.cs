@@ -13,6 +13,7 @@ using QuataTro.UI.LS2100;
 using UI = QuataTro.UI.Sys.ComponentUIResources;
 using QuataTro.Util;
 using Xunit;
+using static LS2100.Tests.Ui;
 
 namespace LS2100.Tests
 {
@@ -71,17 +72,6 @@ namespace LS2100.Tests
 			public string Log => string.Join("\n", Frame.ErrorContext.Items.Cast<IErrorContextItem>().Select(i => i.Message));
 
 			public void Dispose() { Frame.Dispose(); Ts.Dispose(); }
-		}
-
-		private static T Find<T>(Control root, Func<T, bool> match) where T : Control
-		{
-			foreach (Control c in root.Controls)
-			{
-				T found = c is T && match((T)c) ? (T)c : Find(c, match);
-				if (found != null)
-					return found;
-			}
-			return null;
 		}
 
 		private static Button ScanButton(Form wizard) => Find<Button>(wizard, b => b.Name == "m_ScanButton");

@@ -12,6 +12,7 @@ using QuataTro.UI.Sys;
 using QuataTro.UI.Controller;
 using QuataTro.Util;
 using Xunit;
+using static LS2100.Tests.Ui;
 
 namespace LS2100.Tests
 {
@@ -222,20 +223,6 @@ namespace LS2100.Tests
 		private static void Press(Control form, string text)
 		{
 			Find<Button>(form, b => b.Visible && b.Text.Replace("&", "") == text).PerformClick();
-		}
-
-		private static T Find<T>(Control parent, Func<T, bool> match = null) where T : Control
-		{
-			foreach (Control child in parent.Controls)
-			{
-				T found = child as T;
-				if (found != null && (match == null || match(found)))
-					return found;
-				found = Find(child, match);
-				if (found != null)
-					return found;
-			}
-			return null;
 		}
 
 		/// <summary>An editor window on a new device of a temporary system, opened as the start opens it.</summary>

@@ -12,6 +12,7 @@ using QuataTro.UI.LS2100;
 using QuataTro.UI.Sys;
 using QuataTro.Util;
 using Xunit;
+using static LS2100.Tests.Ui;
 
 namespace LS2100.Tests
 {
@@ -306,17 +307,6 @@ namespace LS2100.Tests
 		private static string[] Replace(List<string> lines, string from, string to)
 		{
 			return lines.ConvertAll(l => l == from ? to : l).ToArray();
-		}
-
-		private static T Find<T>(Control root) where T : Control
-		{
-			foreach (Control child in root.Controls)
-			{
-				T found = child as T ?? Find<T>(child);
-				if (found != null)
-					return found;
-			}
-			return null;
 		}
 
 		private static T Field<T>(object obj, string name)

@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using QuataTro.UI.LS2100;
 using QuataTro.Util;
 using Xunit;
+using static LS2100.Tests.Ui;
 
 namespace LS2100.Tests
 {
@@ -38,7 +39,7 @@ namespace LS2100.Tests
 				if (dialog == null)
 					return DialogResult.OK; // the "incorrect password" message
 				asked++;
-				TextBox box = FindTextBox(dialog);
+				TextBox box = Find<TextBox>(dialog);
 				if (asked == 1) { box.Text = "wrong"; return DialogResult.OK; }
 				if (asked == 2) return DialogResult.Cancel;
 				box.Text = LS2100ComponentUIResources.FullAccessPassword;
@@ -53,19 +54,6 @@ namespace LS2100.Tests
 				options.ExpertMode = true;
 				Assert.True(options.ExpertMode);
 			}
-		}
-
-		private static TextBox FindTextBox(Control control)
-		{
-			foreach (Control child in control.Controls)
-			{
-				if (child is TextBox)
-					return (TextBox)child;
-				TextBox inner = FindTextBox(child);
-				if (inner != null)
-					return inner;
-			}
-			return null;
 		}
 	}
 }

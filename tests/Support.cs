@@ -55,6 +55,31 @@ namespace LS2100.Tests
 		}
 	}
 
+	/// <summary>Finds the controls a test drives, as a user would find them on screen.</summary>
+	internal static class Ui
+	{
+		/// <summary>The first control of type T below parent (depth first) that matches.</summary>
+		public static T Find<T>(Control parent, Func<T, bool> match = null) where T : Control
+		{
+			foreach (Control child in parent.Controls)
+			{
+				T found = child as T;
+				if (found != null && (match == null || match(found)))
+					return found;
+				found = Find(child, match);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>The first control of type T below parent with that name.</summary>
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			return Find<T>(parent, c => c.Name == name);
+		}
+	}
+
 	internal static class FormCollectionExtensions
 	{
 		public static IEnumerable<Form> Cast(this FormCollection forms)
