@@ -43,23 +43,11 @@ namespace QuataTro.UI.ComboDeviceUI
 			m_Status = new Label();
 			m_Status.Dock = DockStyle.Bottom;
 			m_Status.Height = 20;
-			FlowLayoutPanel buttons = new FlowLayoutPanel();
-			buttons.Dock = DockStyle.Bottom;
-			buttons.Height = 35;
-			m_Reset = new Button();
-			m_Reset.Text = "Reset";
-			m_Reset.Visible = activeFaults;
-			m_Reset.Enabled = connection != null && connection.IsConnected;
-			m_Reset.Click += delegate { ResetFaults(); };
-			Button close = new Button();
-			close.Text = "Close";
-			close.DialogResult = DialogResult.Cancel;
-			buttons.Controls.Add(m_Reset);
-			buttons.Controls.Add(close);
 			Controls.Add(m_Faults);
 			Controls.Add(m_Status);
-			Controls.Add(buttons);
-			CancelButton = close;
+			m_Reset = EditorHelp.AddButtons(this, "Reset", delegate { ResetFaults(); }, "Close");
+			m_Reset.Visible = activeFaults;
+			m_Reset.Enabled = connection != null && connection.IsConnected;
 			ShowFaults();
 		}
 

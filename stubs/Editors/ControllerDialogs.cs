@@ -212,21 +212,9 @@ namespace QuataTro.UI.Controller
 			m_Result.Multiline = true;
 			m_Result.ReadOnly = true;
 			m_Result.Dock = DockStyle.Fill;
-			FlowLayoutPanel buttons = new FlowLayoutPanel();
-			buttons.Dock = DockStyle.Bottom;
-			buttons.Height = 35;
-			Button run = new Button();
-			run.Text = "Run";
-			run.Click += delegate { Run(); };
-			Button close = new Button();
-			close.Text = "Close";
-			close.DialogResult = DialogResult.Cancel;
-			buttons.Controls.Add(run);
-			buttons.Controls.Add(close);
 			Controls.Add(m_Result);
 			Controls.Add(m_Commands);
-			Controls.Add(buttons);
-			CancelButton = close;
+			EditorHelp.AddButtons(this, "Run", delegate { Run(); }, "Close");
 		}
 
 		/// <summary>The commands listed.</summary>
@@ -281,21 +269,9 @@ namespace QuataTro.UI.Controller
 			m_Status = new Label();
 			m_Status.Dock = DockStyle.Bottom;
 			m_Status.Height = 20;
-			FlowLayoutPanel buttons = new FlowLayoutPanel();
-			buttons.Dock = DockStyle.Bottom;
-			buttons.Height = 35;
-			Button ok = new Button();
-			ok.Text = "OK";
-			ok.Click += delegate { Flash(); };
-			Button cancel = new Button();
-			cancel.Text = "Cancel";
-			cancel.DialogResult = DialogResult.Cancel;
-			buttons.Controls.Add(ok);
-			buttons.Controls.Add(cancel);
 			Controls.Add(explain);
 			Controls.Add(m_Status);
-			Controls.Add(buttons);
-			CancelButton = cancel;
+			EditorHelp.AddButtons(this, "OK", delegate { Flash(); }, "Cancel");
 		}
 
 		/// <summary>The outcome shown below the explanation.</summary>
@@ -344,22 +320,10 @@ namespace QuataTro.UI.Controller
 			m_Status = new Label();
 			m_Status.Dock = DockStyle.Bottom;
 			m_Status.Height = 20;
-			FlowLayoutPanel buttons = new FlowLayoutPanel();
-			buttons.Dock = DockStyle.Bottom;
-			buttons.Height = 35;
-			Button set = new Button();
-			set.Text = "Set";
-			set.Enabled = m_Device != null;
-			set.Click += delegate { SetTime(); };
-			Button cancel = new Button();
-			cancel.Text = "Cancel";
-			cancel.DialogResult = DialogResult.Cancel;
-			buttons.Controls.Add(set);
-			buttons.Controls.Add(cancel);
 			Controls.Add(m_Time);
 			Controls.Add(m_Status);
-			Controls.Add(buttons);
-			CancelButton = cancel;
+			Button set = EditorHelp.AddButtons(this, "Set", delegate { SetTime(); }, "Cancel");
+			set.Enabled = m_Device != null;
 			ShowTime();
 			m_Timer = new Timer();
 			m_Timer.Interval = 1000;

@@ -40,6 +40,26 @@ namespace QuataTro.UI.Dsp
 			return loc as ILocatable;
 		}
 
+		/// <summary>Docks a button row at the bottom of a dialog: the action button, then a button
+		/// that closes the dialog with Cancel. Returns the action button.</summary>
+		public static Button AddButtons(Form form, string action, EventHandler onAction, string close)
+		{
+			FlowLayoutPanel buttons = new FlowLayoutPanel();
+			buttons.Dock = DockStyle.Bottom;
+			buttons.Height = 35;
+			Button actionButton = new Button();
+			actionButton.Text = action;
+			actionButton.Click += onAction;
+			Button closeButton = new Button();
+			closeButton.Text = close;
+			closeButton.DialogResult = DialogResult.Cancel;
+			buttons.Controls.Add(actionButton);
+			buttons.Controls.Add(closeButton);
+			form.Controls.Add(buttons);
+			form.CancelButton = closeButton;
+			return actionButton;
+		}
+
 		/// <summary>True when the update flags say the device's data or run-time state changed.</summary>
 		public static bool IsRefresh(Enum flags)
 		{
