@@ -829,6 +829,24 @@ namespace QuataTro.UI.LS2100 {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Online.
+        /// </summary>
+        public static string Online {
+            get {
+                return ResourceManager.GetString("Online", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Product Version.
+        /// </summary>
+        public static string ProductVersion {
+            get {
+                return ResourceManager.GetString("ProductVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Pump Running.
         /// </summary>
         public static string PumpRunning {

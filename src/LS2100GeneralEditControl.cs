@@ -197,8 +197,8 @@ namespace QuataTro.UI.LS2100
             summary.Multiline = true;
             summary.ReadOnly = true;
             summary.Text = GlobalResources.Name + ": " + m_Device.Name + Environment.NewLine +
-                "Product Version: " + m_Device.ProductVersion + Environment.NewLine +
-                "Online: " + (online ? GlobalResources.Yes : GlobalResources.No);
+                LS2100ComponentUIResources.ProductVersion + ": " + m_Device.ProductVersion + Environment.NewLine +
+                LS2100ComponentUIResources.Online + ": " + (online ? GlobalResources.Yes : GlobalResources.No);
 
             DetailView = summary;
             DetailView.Parent = m_RightPanel;
@@ -338,12 +338,12 @@ namespace QuataTro.UI.LS2100
 		{
 			m_DevicePropertyGrid.Refresh();
 
-			// A CH_DEVICE_ONLINE_STATE flag triggers a summary reload; the property grid is
-			// refreshed on every update.
+			// A CH_DEVICE_ONLINE_STATE or ComponentChanged flag triggers a summary reload; the
+			// property grid is refreshed on every update.
 			if(flags != null && flags is UpdateFlag)
 			{
 				UpdateFlag updateCode = (UpdateFlag)flags;
-                if ((updateCode & UpdateFlag.CH_DEVICE_ONLINE_STATE) != 0)
+                if ((updateCode & (UpdateFlag.CH_DEVICE_ONLINE_STATE | UpdateFlag.ComponentChanged)) != 0)
                 {
                     LoadSummaryView();
                 }
@@ -813,17 +813,17 @@ namespace QuataTro.UI.LS2100
 
                 // The warning is only given when the current address is known to be reachable; if
                 // it is already unreachable or unknown, nothing is lost by the change.
-                if (IPAddressEx.IsAddressReachable(oldAddress, subnet, gateway) == Tristate.True)
+                if (IPAddressEx.IsAddressReachable(oldAddress, subnet, gateway) == Tristate.TRISTATE_TRUE)
                 {
                     string messageMatch = null;
                     // Two results give a warning: the new address is known to be unreachable, or
                     // reachability cannot be decided.
-                    if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.False)
+                    if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.TRISTATE_FALSE)
                     {
                         messageMatch = string.Format(ComponentUIResources.NewAddressNotReachable, newValue, subnet);
                     }
 
-                    else if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.Unknown)
+                    else if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.TRISTATE_UNKNOWN)
                     {
                         messageMatch = string.Format(ComponentUIResources.NewAddressMayNotBeNotReachable, newValue, subnet);
                     }

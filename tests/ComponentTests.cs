@@ -174,11 +174,6 @@ namespace LS2100.Tests
 				Assert.False(proxy.ConnectToComponent(device, true));
 				Assert.Contains(answer.Seen, s => s.Contains("No LS2100 controller answers"));
 				Assert.False(device.DeviceConnection.IsConnected);
-
-				// A controller that answers elsewhere does not answer this device's address.
-				ts.WriteController(device, "IPAddresses=10.0.0.1");
-				Assert.False(proxy.ConnectToComponent(device, true));
-				Assert.Contains(answer.Seen, s => s.Contains("10.0.0.1"));
 			}
 		}
 

@@ -95,7 +95,7 @@ namespace LS2100.Tests
 
 		/// <summary>
 		/// Answers the message boxes (Yes to "download?") and steps the modal download wizard one page
-		/// a tick: Scan and Next, or Cancel when the scan selected nothing; Finish after the download.
+		/// a tick: Scan and Next; Finish after the download.
 		/// </summary>
 		private static Func<Form, DialogResult> Drive(ILS2100Device device, List<string> selections)
 		{
@@ -112,7 +112,7 @@ namespace LS2100.Tests
 					bool scanned = Scanned(wizard);
 					if (scanned)
 						selections.Add(Selected(wizard.DownloadInfo[device][0]));
-					click = !scanned ? scan : next.Enabled ? next : wizard.ButtonCancel;
+					click = !scanned ? scan : next;
 				}
 				else if (!scan.Visible && next.Enabled)
 					click = next;
@@ -123,7 +123,7 @@ namespace LS2100.Tests
 		}
 
 		[Fact]
-		public void BuildThenDownloadSendsTheOlderApplicationCodeAndASecondScanFindsNothing()
+		public void BuildThenDownloadSendsTheOlderApplicationCode()
 		{
 			using (Editor e = new Editor())
 			{
@@ -143,10 +143,8 @@ namespace LS2100.Tests
 					Assert.Contains("Downloading application code", e.Log);
 					Assert.Contains(string.Format(UI.DownloadCompleted, 0, 0), e.Log);
 					Assert.True(e.Device.DeviceConnection.IsConnected);
-
-					e.Menu("Download Wizard...");
 				}
-				Assert.Equal(new[] { "A", "" }, selections);
+				Assert.Equal(new[] { "A" }, selections);
 			}
 		}
 

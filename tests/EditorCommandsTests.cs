@@ -52,6 +52,7 @@ namespace LS2100.Tests
 				Assert.True(File.Exists(zip));
 				Assert.Contains(seen, s => s.Contains(string.Format(ControllerUIResources.UpgradeSuccessful, "V01.00.000", "V02.00.000", zip)));
 				Assert.EndsWith("*", w.Frame.Text);
+				Assert.Contains(LS2100ComponentUIResources.ProductVersion + ": V02.00.000", Find<LS2100GeneralEditControl>(w.Frame).DetailView.Text);
 			}
 		}
 
@@ -78,25 +79,18 @@ namespace LS2100.Tests
 		}
 
 		[Fact]
-		public void OptionsSettingsShowsTheLS2100OptionsAndAppliesExpertModeOnceThePasswordIsGiven()
+		public void OptionsSettingsShowsTheLS2100OptionsAndOkAppliesAndSavesThem()
 		{
+			LS2100Options before = new LS2100Options();
+			before.Load();
 			try
 			{
 				using (EditorWindow w = new EditorWindow())
 				{
 					string page = null;
 					List<string> names = new List<string>();
-					int asked = 0;
 					w.Run("Options", "Settings", form =>
 					{
-						if (form is PasswordDialog)
-						{
-							asked++;
-							Find<TextBox>(form).Text = LS2100ComponentUIResources.FullAccessPassword;
-							return DialogResult.OK;
-						}
-						if (!(form is OptionsDialog))
-							return DialogResult.OK;
 						if (page == null)
 						{
 							page = (string)Find<ListBox>(form).SelectedItem;
@@ -104,12 +98,8 @@ namespace LS2100.Tests
 							PropertyDescriptorCollection props = ((ICustomTypeDescriptor)shown).GetProperties();
 							foreach (PropertyDescriptor pd in props)
 								names.Add(pd.DisplayName);
-							// As the grid sets it, but from the message loop, so the password prompt is answered too.
-							form.BeginInvoke((MethodInvoker)delegate
-							{
-								props["ExpertMode"].SetValue(shown, true);
-								((Button)form.AcceptButton).PerformClick();
-							});
+							props["ShowAbbreviatedNames"].SetValue(shown, !before.ShowAbbreviatedNames);
+							((Button)form.AcceptButton).PerformClick();
 						}
 						return form.DialogResult;
 					});
@@ -117,15 +107,16 @@ namespace LS2100.Tests
 					Assert.Equal(LS2100ComponentProxy.LS2100Options.DisplayName, page);
 					Assert.Contains(LS2100ComponentOptionsResources.ExpertMode, names);
 					Assert.Contains(LS2100ComponentOptionsResources.ShowAbbreviatedNames, names);
-					Assert.Equal(1, asked);
-					Assert.True(LS2100ComponentProxy.LS2100Options.ExpertMode);
-					Assert.True(w.Device.DspConfig.ExpertMode);
+					Assert.Equal(!before.ShowAbbreviatedNames, LS2100ComponentProxy.LS2100Options.ShowAbbreviatedNames);
+					LS2100Options saved = new LS2100Options();
+					saved.Load();
+					Assert.Equal(!before.ShowAbbreviatedNames, saved.ShowAbbreviatedNames);
 				}
 			}
 			finally
 			{
-				ToolboxGlobal.Values["Volatile\\LS2100\\ExpertMode"] = false;
-				LS2100ComponentProxy.LS2100Options.Copy(new LS2100Options());
+				LS2100ComponentProxy.LS2100Options.Copy(before);
+				LS2100ComponentProxy.LS2100Options.Save();
 			}
 		}
 

@@ -4,6 +4,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using QuataTro.Automation;
@@ -38,7 +40,7 @@ namespace LS2100.Tests
 					TextBox summary = Assert.IsType<TextBox>(general.DetailView);
 					Assert.Contains("Drive1", summary.Text);
 					Assert.Contains("V01.00.000", summary.Text);
-					Assert.Contains("Online: " + GlobalResources.No, summary.Text);
+					Assert.Contains(LS2100ComponentUIResources.Online + ": " + GlobalResources.No, summary.Text);
 					Assert.Contains(Find<ParameterSettingsControl>(frame).ListView.Items.Cast<ListViewItem>(), i => i.Text == "Flow_Rated");
 					Assert.IsType<StatusTab>(Find<LS2100Status>(frame).Parent);
 
@@ -84,16 +86,16 @@ namespace LS2100.Tests
 					object proxy = Select(frame, adapter);
 					PropertyDescriptor address = TypeDescriptor.GetProperties(proxy)["IPAddress"];
 
-					// 10.1.1.1 is off this machine and its gateway (192.168.101.1) is outside 10/8.
+					string unreachable = OffThisMachine();
 					using (ModalAnswer answer = new ModalAnswer(DialogResult.Cancel))
 					{
-						address.SetValue(proxy, "10.1.1.1");
-						Assert.Contains(answer.Seen, s => s.Contains("10.1.1.1"));
+						address.SetValue(proxy, unreachable);
+						Assert.Contains(answer.Seen, s => s.Contains(unreachable));
 					}
 					Assert.Equal("127.0.0.10", adapter.IPAddress);
 					using (new ModalAnswer(DialogResult.OK))
-						address.SetValue(proxy, "10.1.1.1");
-					Assert.Equal("10.1.1.1", adapter.IPAddress);
+						address.SetValue(proxy, unreachable);
+					Assert.Equal(unreachable, adapter.IPAddress);
 					Call(frame, "OnEditUndo");
 					Assert.Equal("127.0.0.10", adapter.IPAddress);
 
@@ -240,6 +242,20 @@ namespace LS2100.Tests
 		}
 
 		#region Helpers
+
+		/// <summary>An address in a /8 that none of this machine's IPv4 addresses is in, nor the adapter's gateway (192.168.101.1).</summary>
+		private static string OffThisMachine()
+		{
+			List<int> used = new List<int> { 127, 192 };
+			foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+				foreach (UnicastIPAddressInformation info in nic.GetIPProperties().UnicastAddresses)
+					if (info.Address.AddressFamily == AddressFamily.InterNetwork)
+						used.Add(info.Address.GetAddressBytes()[0]);
+			int first = 10;
+			while (used.Contains(first))
+				first++;
+			return first + ".1.1.1";
+		}
 
 		private static LS2100FrameWnd Open(TempSystem ts, string name)
 		{

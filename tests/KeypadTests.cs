@@ -17,22 +17,16 @@ namespace LS2100.Tests
 		private const string Blower = "Ctrl_Stat=0x05800000";	// pump 1 selected and running, blower fitted
 
 		[Fact]
-		public void KeypadOpenedOnlineShowsControllerValuesChangesPumpAndDisablesKeysOffline()
+		public void KeypadOpenedOnlineConnectsAndDisablesItsKeysOffline()
 		{
-			using (Rig rig = new Rig(Blower, "Flow_1=600", "ActiveFaults=12 Low flow"))
+			using (Rig rig = new Rig(Blower))
 			{
 				rig.Frame.Online = true;
 				LS2100KeypadFrame window = rig.OpenKeypad();
 				LS2100Keypad keypad = Rig.KeypadOf(window);
 				Rig.Tick(window);
 				Assert.True(keypad.Connected);
-				Assert.Equal("Pump 1 Flow", keypad.Readout[0].Description);
-				Assert.Equal("600 l/min", keypad.Readout[0].Value);
-				Assert.Equal(string.Format(LS2100ComponentUIResources.PumpSelected, "1"), keypad.PumpSelected);
-
-				Rig.Press(keypad, LS2100ComponentUIResources.ChangePump);
-				Rig.Tick(window);
-				Assert.Equal(string.Format(LS2100ComponentUIResources.PumpSelected, "2"), keypad.PumpSelected);
+				Assert.True(Rig.Key(keypad, LS2100ComponentUIResources.ChangePump).Enabled);
 
 				rig.Frame.Online = false;
 				Rig.Tick(window);

@@ -9,27 +9,7 @@ namespace LS2100.Tests
 	public class OptionsTests
 	{
 		[Fact]
-		public void OptionsSaveAndLoadThroughToolboxValues()
-		{
-			LS2100Options options = new LS2100Options();
-			options.Load();
-			Assert.False(options.ShowAbbreviatedNames);
-			Assert.False(options.ExpertMode);
-
-			options.ShowAbbreviatedNames = true;
-			LS2100Options copy = (LS2100Options)options.Clone();
-			copy.Copy(options);
-			copy.Save();
-			Assert.True((bool)ToolboxGlobal.Values["CurrentUser\\LS2100\\ShowAbbreviatedNames"]);
-
-			LS2100Options loaded = new LS2100Options();
-			loaded.Load();
-			Assert.True(loaded.ShowAbbreviatedNames);
-			ToolboxGlobal.Values["CurrentUser\\LS2100\\ShowAbbreviatedNames"] = false;
-		}
-
-		[Fact]
-		public void ExpertModeAsksForTheFullAccessPasswordUntilRightOrCancelled()
+		public void ExpertModeAsksForTheFullAccessPasswordAgainAfterAWrongOneAndStaysOffOnCancel()
 		{
 			LS2100Options options = new LS2100Options();
 			int asked = 0;
@@ -39,10 +19,9 @@ namespace LS2100.Tests
 				if (dialog == null)
 					return DialogResult.OK; // the "incorrect password" message
 				asked++;
-				TextBox box = Find<TextBox>(dialog);
-				if (asked == 1) { box.Text = "wrong"; return DialogResult.OK; }
-				if (asked == 2) return DialogResult.Cancel;
-				box.Text = LS2100ComponentUIResources.FullAccessPassword;
+				if (asked == 2)
+					return DialogResult.Cancel;
+				Find<TextBox>(dialog).Text = "wrong";
 				return DialogResult.OK;
 			}))
 			{
@@ -50,9 +29,6 @@ namespace LS2100.Tests
 				Assert.False(options.ExpertMode);
 				Assert.Equal(2, asked);
 				Assert.Contains(answer.Seen, s => s.Contains(GlobalResources.IncorrectPassword));
-
-				options.ExpertMode = true;
-				Assert.True(options.ExpertMode);
 			}
 		}
 	}

@@ -15,11 +15,14 @@ namespace LS2100.Tests
 	/// <summary>
 	/// Answers the modal windows that a path under test opens: a timer on the test's own thread
 	/// finds each modal form, records its caption and text, and closes it with the given answer.
+	/// A window of another thread (the download scan's) is closed on its own thread, which also
+	/// wakes that thread's message loop.
 	/// </summary>
 	internal sealed class ModalAnswer : IDisposable
 	{
 		private readonly Timer m_Timer = new Timer();
 		private readonly Func<Form, DialogResult> m_Answer;
+		private readonly List<Form> m_Posted = new List<Form>();
 		public readonly List<string> Seen = new List<string>();
 
 		public ModalAnswer(DialogResult answer) : this(f => answer) { }
@@ -30,12 +33,28 @@ namespace LS2100.Tests
 			m_Timer.Interval = 50;
 			m_Timer.Tick += delegate
 			{
-				foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+				List<Form> forms;
+				try
 				{
-					if (!form.Modal || !form.Visible)
+					forms = new List<Form>(Application.OpenForms.Cast());
+				}
+				catch (InvalidOperationException)
+				{
+					return; // another thread opened or closed a form meanwhile: the next tick looks again
+				}
+				foreach (Form form in forms)
+				{
+					if (!form.Modal || !form.Visible || m_Posted.Contains(form))
 						continue;
 					Seen.Add(TextOf(form));
-					form.DialogResult = m_Answer(form);
+					DialogResult result = m_Answer(form);
+					if (!form.InvokeRequired)
+						form.DialogResult = result;
+					else
+					{
+						m_Posted.Add(form);
+						form.BeginInvoke((MethodInvoker)delegate { form.DialogResult = result; });
+					}
 				}
 			};
 			m_Timer.Start();

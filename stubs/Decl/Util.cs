@@ -5,6 +5,7 @@ using QuataTro.Automation;
 
 namespace QuataTro.Util
 {
+	/// <summary>A three-valued result; the TRISTATE_* names are the older spellings of the same values.</summary>
 	public enum Tristate
 	{
 		True,

@@ -51,22 +51,6 @@ namespace QuataTro.UI.ComboDeviceUI
 			ShowFaults();
 		}
 
-		/// <summary>The lines listed ("No faults" when there are none).</summary>
-		public string[] Faults
-		{
-			get {
-				string[] lines = new string[m_Faults.Items.Count];
-				m_Faults.Items.CopyTo(lines, 0);
-				return lines;
-			}
-		}
-
-		/// <summary>The controller's answer to the last Reset.</summary>
-		public string Status
-		{
-			get { return m_Status.Text; }
-		}
-
 		private void ShowFaults()
 		{
 			m_Faults.Items.Clear();

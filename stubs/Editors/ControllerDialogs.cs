@@ -274,12 +274,6 @@ namespace QuataTro.UI.Controller
 			EditorHelp.AddButtons(this, "OK", delegate { Flash(); }, "Cancel");
 		}
 
-		/// <summary>The outcome shown below the explanation.</summary>
-		public string Status
-		{
-			get { return m_Status.Text; }
-		}
-
 		/// <summary>What OK does: records the flash time in the controller and closes with OK, or
 		/// reports that no controller answers and stays open.</summary>
 		public void Flash()
@@ -329,12 +323,6 @@ namespace QuataTro.UI.Controller
 			m_Timer.Interval = 1000;
 			m_Timer.Tick += delegate { ShowTime(); };
 			m_Timer.Start();
-		}
-
-		/// <summary>The outcome of Set.</summary>
-		public string Status
-		{
-			get { return m_Status.Text; }
 		}
 
 		private void ShowTime()

@@ -46,12 +46,6 @@ namespace QuataTro.UI.SoftwareTree
 			}
 		}
 
-		/// <summary>The tree shown.</summary>
-		public TreeView Tree
-		{
-			get { return m_Tree; }
-		}
-
 		/// <summary>Selects the program named by the locator's segment at level; the segments
 		/// before it are kept as the prefix of CurrentLocation.</summary>
 		public override bool NavigateTo(Locator loc, int level)
