@@ -141,21 +141,20 @@ namespace LS2100.Tests
 		}
 
 		[Fact]
-		public void OnlyAParameterChangeRebuildsTheSlots()
+		public void UploadedMeterAddressMovesTheMeterToThatVariable()
 		{
-			using (Rig rig = new Rig(Blower))
+			using (Rig rig = new Rig(Blower, "Flow_1=600", "Press_1=180.5", "Param.Kd_Met_1_Adr=1008"))
 			{
+				rig.Frame.Online = true;
 				LS2100KeypadFrame window = rig.OpenKeypad();
 				LS2100Keypad keypad = Rig.KeypadOf(window);
-				IDspParameter parameter = rig.Device.DspConfig.ParameterList["Kd_Met_1_Adr"];
-				keypad.Readout[0].Description = "stale";
-
-				window.Document.UpdateAllViews(null, rig.Device, UpdateFlag.RUNTIME_CHANGED);
-				Assert.Equal("stale", keypad.Readout[0].Description);
-				window.Document.UpdateAllViews(null, parameter, UpdateFlag.ComponentChanged);
-				Assert.Equal("stale", keypad.Readout[0].Description);
-				window.Document.UpdateAllViews(null, parameter, UpdateFlag.RUNTIME_CHANGED);
+				Rig.Tick(window);
 				Assert.Equal("Pump 1 Flow", keypad.Readout[0].Description);
+
+				rig.Menu("Upload Parameter Values from Device");
+				Rig.Tick(window);
+				Assert.Equal("Discharge Pressure", keypad.Readout[0].Description);
+				Assert.Equal("180.5 bar", keypad.Readout[0].Value);
 			}
 		}
 
@@ -189,13 +188,19 @@ namespace LS2100.Tests
 				return ControllerState.Open(Device);
 			}
 
-			/// <summary>View > LS2100 Control, as a user picks it; returns the keypad window of the document.</summary>
-			public LS2100KeypadFrame OpenKeypad()
+			/// <summary>Clicks the menu item, as a user picks it.</summary>
+			public void Menu(string text)
 			{
 				foreach (MenuItem top in Frame.Menu.MenuItems)
 					foreach (MenuItem item in top.MenuItems)
-						if (item.Text == "LS2100 Control")
+						if (item.Text == text)
 							item.PerformClick();
+			}
+
+			/// <summary>View > LS2100 Control; returns the keypad window of the document.</summary>
+			public LS2100KeypadFrame OpenKeypad()
+			{
+				Menu("LS2100 Control");
 				LS2100KeypadFrame found = null;
 				foreach (Form form in Frame.OwnedForms)
 				{

@@ -45,7 +45,7 @@ namespace QuataTro.Comm.Controller
 	/// FaultHistory=12 Low flow;31 Blower fault
 	/// Ctrl_Stat=0x01800001                any other key is a live variable value by variable name
 	/// IdleTime_R=55.5                     (numbers in decimal or "0x" hex, true/false)
-	/// Param.Kd_Met_1_Adr=100              value of a parameter the DSP holds (by parameter name)
+	/// Param.Kd_Met_1_Adr=1008             value of a parameter the DSP holds (by parameter name)
 	/// </code>
 	/// The live values ControlState_R, MajorRevision_R, MinorRevision_R, DdrRevision_R,
 	/// ControllerStateHeartbeat_R, ControllerTimeSeconds_R, ControllerReasonCode_R and Parm_Chk_Sum
@@ -159,9 +159,16 @@ namespace QuataTro.Comm.Controller
 			Line(sb, "FaultHistory", string.Join(";", FaultHistory.ToArray()));
 			foreach (KeyValuePair<string, string> kv in Values)
 				Line(sb, kv.Key, kv.Value);
+			// Written beside the file and moved over it, so that a reader (or a user's editor) never
+			// finds it half written.
+			string temp = m_Path + ".tmp";
 			lock (FileLock)
 			{
-				File.WriteAllText(m_Path, sb.ToString());
+				File.WriteAllText(temp, sb.ToString());
+				if (File.Exists(m_Path))
+					File.Replace(temp, m_Path, null);
+				else
+					File.Move(temp, m_Path);
 			}
 		}
 

@@ -111,7 +111,7 @@ namespace QuataTro.UI.Dsp
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
-			int changed = 0;
+			List<DspParameter> changed = new List<DspParameter>();
 			foreach (object item in device.DspConfig.ParameterList)
 			{
 				DspParameter p = item as DspParameter;
@@ -119,16 +119,17 @@ namespace QuataTro.UI.Dsp
 				if (p != null && state.Values.TryGetValue(ParamPrefix + p.Name, out value) && value != p.Value)
 				{
 					p.Value = value;
-					changed++;
+					changed.Add(p);
 				}
 			}
-			if (changed > 0)
+			if (changed.Count > 0)
 			{
-				device.DspConfig.AddChangeHistoryEntry(string.Format("{0} parameter values uploaded from the controller", changed));
+				device.DspConfig.AddChangeHistoryEntry(string.Format("{0} parameter values uploaded from the controller", changed.Count));
 				document.CTS.SetModifiedNoUndo(true);
-				document.UpdateAllViews(null, null, UpdateFlag.RUNTIME_CHANGED);
+				foreach (DspParameter p in changed)
+					document.UpdateAllViews(null, p, UpdateFlag.RUNTIME_CHANGED);
 			}
-			MessageBox.Show(owner, string.Format("Parameters uploaded from {0}: {1} value(s) changed.", device.Name, changed),
+			MessageBox.Show(owner, string.Format("Parameters uploaded from {0}: {1} value(s) changed.", device.Name, changed.Count),
 				Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 

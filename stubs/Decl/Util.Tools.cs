@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Microsoft.Win32;
 
 namespace QuataTro.Util
 {
@@ -18,11 +19,15 @@ namespace QuataTro.Util
 	}
 
 	/// <summary>
-	/// An in-memory store of settings by key. A key that was never set reads as false, so
-	/// flags can be read with a (bool) cast.
+	/// The store of settings by key. A key that was never set reads as false, so flags can be
+	/// read with a (bool) cast. "CurrentUser\\..." values last for the user from one run to the
+	/// next, in the user's registry under Software\QuataTro (Mono keeps it in ~/.mono/registry);
+	/// all others last for the run only.
 	/// </summary>
 	public class ToolboxValues
 	{
+		private const string CurrentUser = "CurrentUser\\";
+
 		private Dictionary<string, object> m_Values = new Dictionary<string, object>();
 
 		public object this[string key]
@@ -32,7 +37,15 @@ namespace QuataTro.Util
 				lock (m_Values)
 				{
 					object value;
-					return m_Values.TryGetValue(key, out value) ? value : false;
+					if (!m_Values.TryGetValue(key, out value) && key.StartsWith(CurrentUser))
+					{
+						using (RegistryKey user = Registry.CurrentUser.OpenSubKey(UserKey(key)))
+							value = user == null ? null : user.GetValue(UserValueName(key));
+						bool flag;
+						if (value != null && bool.TryParse(value.ToString(), out flag))
+							value = flag;
+					}
+					return value ?? false;
 				}
 			}
 			set
@@ -46,7 +59,23 @@ namespace QuataTro.Util
 			lock (m_Values)
 			{
 				m_Values[key] = value;
+				if (key.StartsWith(CurrentUser))
+				{
+					using (RegistryKey user = Registry.CurrentUser.CreateSubKey(UserKey(key)))
+						user.SetValue(UserValueName(key), value.ToString());
+				}
 			}
+		}
+
+		/// <summary>"CurrentUser\\LS2100\\Name" is the value Name of Software\QuataTro\LS2100.</summary>
+		private static string UserKey(string key)
+		{
+			return "Software\\QuataTro\\" + key.Substring(CurrentUser.Length, key.LastIndexOf('\\') - CurrentUser.Length);
+		}
+
+		private static string UserValueName(string key)
+		{
+			return key.Substring(key.LastIndexOf('\\') + 1);
 		}
 
 		public void Remove(string key)

@@ -54,10 +54,10 @@ namespace QuataTro.Automation
 			get { return (bool)ToolboxGlobal.Values["Volatile\\LS2100\\ExpertMode"]; }
 		}
 
-		/// <summary>The device's version folder in the install tree (firmware files, diagrams).</summary>
+		/// <summary>The device's product folder in the install tree: DSP firmware files, diagrams, and the version folders with the product help.</summary>
 		public string DspDirectoryPath
 		{
-			get { return m_Device.VersionDirectory; }
+			get { return m_Device.ProductDirectory; }
 		}
 
 		public DspPatternInfo DspPatternProperties
@@ -147,10 +147,10 @@ namespace QuataTro.Automation
 		private string m_Name;
 		private string m_Value;
 		private string m_Description;
-		private string m_Pointer;
+		private bool m_Pointer;
 		private bool m_Patched;
 
-		internal DspParameter(DspVariableList variables, string name, string value, string description, string pointer, bool patched)
+		internal DspParameter(DspVariableList variables, string name, string value, string description, bool pointer, bool patched)
 		{
 			m_Variables = variables;
 			m_Name = name;
@@ -182,21 +182,25 @@ namespace QuataTro.Automation
 			set { m_Patched = value; }
 		}
 
-		/// <summary>True when the parameter holds the address of a variable.</summary>
+		/// <summary>True when the parameter's value is the address of a variable.</summary>
 		public bool IsPointer
-		{
-			get { return m_Pointer.Length > 0; }
-		}
-
-		/// <summary>The name of the variable the parameter points at ("" if none).</summary>
-		public string PointerTarget
 		{
 			get { return m_Pointer; }
 		}
 
+		/// <summary>The variable whose address is the parameter's value (null if none, or not a pointer).</summary>
 		public IDspVariable GetPointerVar()
 		{
-			return IsPointer ? m_Variables[m_Pointer] : null;
+			uint address;
+			if (!m_Pointer || !uint.TryParse(m_Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out address))
+				return null;
+			foreach (DspVariable v in m_Variables)
+			{
+				uint other;
+				if (uint.TryParse(v.Address, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out other) && other == address)
+					return v;
+			}
+			return null;
 		}
 	}
 
@@ -289,7 +293,7 @@ namespace QuataTro.Automation
 			return null;
 		}
 
-		internal DspParameter Add(string name, string value, string description, string pointer, bool patched)
+		internal DspParameter Add(string name, string value, string description, bool pointer, bool patched)
 		{
 			DspParameter p = new DspParameter(m_Variables, name, value, description, pointer, patched);
 			m_Items.Add(p);

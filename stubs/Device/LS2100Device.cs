@@ -164,7 +164,7 @@ namespace QuataTro.Automation
 			get { return m_Dsp; }
 		}
 
-		/// <summary>The optional libraries of the device's version: every entry of the version folder but the template, base load and firmware.</summary>
+		/// <summary>The optional libraries of the device's version: every entry of the version folder but the template, base load and help.</summary>
 		public ArrayList OptionalLibraries
 		{
 			get
@@ -177,8 +177,7 @@ namespace QuataTro.Automation
 				foreach (string entry in entries)
 				{
 					string name = Path.GetFileName(entry);
-					if (name == TemplateFileName || name.StartsWith("BaseLoad", StringComparison.OrdinalIgnoreCase) ||
-						string.Equals(Path.GetExtension(name), ".arc", StringComparison.OrdinalIgnoreCase))
+					if (name == TemplateFileName || name.StartsWith("BaseLoad", StringComparison.OrdinalIgnoreCase) || name == ProductHelpFile())
 						continue;
 					string description = name + " library";
 					if (File.Exists(entry))
@@ -290,7 +289,7 @@ namespace QuataTro.Automation
 
 		public string ProductHelpFile()
 		{
-			return "LS2100_Help.chm";
+			return "LS2100_Help.htm";
 		}
 
 		public object[] AdvancedDiagnosticCommands()
@@ -346,7 +345,7 @@ namespace QuataTro.Automation
 			foreach (DspParameter p in m_Dsp.Parameters)
 			{
 				if (p.IsPointer && p.GetPointerVar() == null)
-					ec.ReportError(Location, ErrorType.Error, string.Format("Parameter {0} points at the unknown variable {1}", p.Name, p.PointerTarget));
+					ec.ReportError(Location, ErrorType.Error, string.Format("Parameter {0} points at {1}, the address of no variable", p.Name, p.Value));
 			}
 			foreach (DspScaleGroup g in m_Dsp.DspScaleGroupDict)
 			{
@@ -384,7 +383,7 @@ namespace QuataTro.Automation
 
 		/// <summary>
 		/// Archives the device folder as &lt;WorkingDirectory&gt;\&lt;Name&gt;.&lt;previous version&gt;.zip, then takes the
-		/// newer version and the parameters and variables its template adds.
+		/// newer version, the parameters and variables its template adds, and its folder's libraries of the same names.
 		/// </summary>
 		public void Upgrade(string version, IErrorContext ec)
 		{
@@ -407,7 +406,7 @@ namespace QuataTro.Automation
 			{
 				if (m_Dsp.Parameters.Find(p.Name) == null)
 				{
-					m_Dsp.Parameters.Add(p.Name, p.Value, p.Description, p.PointerTarget, p.Patched);
+					m_Dsp.Parameters.Add(p.Name, p.Value, p.Description, p.IsPointer, p.Patched);
 					parameters++;
 				}
 			}
@@ -428,6 +427,20 @@ namespace QuataTro.Automation
 			pattern.ParameterMem = newer.m_Dsp.DspPatternProperties.ParameterMem;
 			pattern.FirmwareIdent = newer.m_Dsp.DspPatternProperties.FirmwareIdent;
 			pattern.BootMonitorVersion = newer.m_Dsp.DspPatternProperties.BootMonitorVersion;
+
+			LibraryList libraries = new LibraryList();
+			foreach (string path in m_Libraries)
+			{
+				string moved = Path.Combine(Path.GetDirectoryName(template), Path.GetFileName(path));
+				if (File.Exists(moved) || Directory.Exists(moved))
+					libraries.Add(moved);
+				else
+				{
+					libraries.Add(path);
+					ec.ReportError(Location, ErrorType.Warning, string.Format("Version {0} has no library {1}; the device keeps {2}", version, Path.GetFileName(path), path));
+				}
+			}
+			m_Libraries = libraries;
 
 			m_ProductVersion = version;
 			m_MajorRevision = 0;
@@ -470,10 +483,16 @@ namespace QuataTro.Automation
 
 		#region Internal
 
+		/// <summary>The device's product folder in the install tree: its version folders, the DSP files and diagrams.</summary>
+		internal string ProductDirectory
+		{
+			get { return Path.Combine(InstallInfo.LS2100Directory, m_SubType); }
+		}
+
 		/// <summary>The device's version folder in the install tree.</summary>
 		internal string VersionDirectory
 		{
-			get { return Path.Combine(InstallInfo.LS2100Directory, m_SubType, m_ProductVersion); }
+			get { return Path.Combine(ProductDirectory, m_ProductVersion); }
 		}
 
 		internal DeviceAttributeList Attributes
@@ -595,7 +614,7 @@ namespace QuataTro.Automation
 			foreach (XmlElement e in Elements(root, "Parameters/Parameter"))
 			{
 				m_Dsp.Parameters.Add(e.GetAttribute("Name"), e.GetAttribute("Value"), e.GetAttribute("Description"),
-					e.GetAttribute("Pointer"), e.GetAttribute("Patched") == "true");
+					e.GetAttribute("Pointer") == "true", e.GetAttribute("Patched") == "true");
 			}
 			foreach (XmlElement e in Elements(root, "ScaleGroups/ScaleGroup"))
 				m_Dsp.DspScaleGroupDict.Add(new DspScaleGroup(e.GetAttribute("Name"), e.GetAttribute("BaseParameter")));
@@ -693,7 +712,7 @@ namespace QuataTro.Automation
 				{
 					WriteItem(w, "Parameter", "Name", p.Name, "Value", p.Value, "Description", p.Description);
 					if (p.IsPointer)
-						w.WriteAttributeString("Pointer", p.PointerTarget);
+						w.WriteAttributeString("Pointer", "true");
 					if (p.Patched)
 						w.WriteAttributeString("Patched", "true");
 					w.WriteEndElement();

@@ -1,0 +1,1 @@
+LS2100 DSP boot monitor (stand-in data).

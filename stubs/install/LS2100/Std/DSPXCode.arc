@@ -1,0 +1,1 @@
+LS2100 DSP firmware (stand-in data).

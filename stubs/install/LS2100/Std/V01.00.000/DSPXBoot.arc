@@ -1,1 +1,0 @@
-LS2100 DSP boot monitor V01.00 (stand-in data).

@@ -1,1 +1,0 @@
-LS2100 DSP boot monitor V01.10 (stand-in data).
