@@ -615,9 +615,9 @@ namespace QuataTro.UI.LS2100
 					// Force a write as sometimes the error text can get overwritten i.e. if downloading to 2 channels concurrently
 					device.ErrorContext.ReportError(device.Location, ErrorType.Other, dspText);
 
-					// The return value says whether the DSP must be rebooted. Only the last
-					// channel's result remains when the loop ends.
-					reboot = Dsp.DspCommUI.DownloadParameters(device, device.DspCommandConnection, m_ItemProgressBar);
+					// The return value says whether the DSP must be rebooted; a reboot asked for by
+					// any channel is kept when the loop ends.
+					reboot |= Dsp.DspCommUI.DownloadParameters(device, device.DspCommandConnection, m_ItemProgressBar);
 
 					devDLInfos[connectedChannel].DspParametersDownloaded = true;
 
@@ -696,7 +696,7 @@ namespace QuataTro.UI.LS2100
 					device.ErrorContext.ReportError(device.Location, ErrorType.Other, dspText);
 					bool dl = Dsp.DspCommUI.DownloadFirmware(device, device.DspCommandConnection, filePath, m_ItemProgressBar);
 					if (dl)
-						devDLInfos[connectedChannel].FirmwareDownloaded = true;
+						devDLInfos[connectedChannel].DspFirmwareDownloaded = true;
 					else
 						devDLInfos[connectedChannel].ErrorsOccurred = true;
 

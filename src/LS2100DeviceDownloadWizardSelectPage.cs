@@ -797,6 +797,11 @@ namespace QuataTro.UI.LS2100
 						string errorString = String.Format(ComponentUIResources.ScanErrors, numErrors);
 						MessageBox.Show(wizard, errorString, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
+
+					// The connection gets back the address and state it had before the scan.
+					wizard.Device.DeviceConnection.IPAddress = m_PreviousIPAddress;
+					if(!m_WasConnected)
+						wizard.Device.DeviceConnection.Cmd.Disconnect();
 				}
 			}
 		}
@@ -806,6 +811,17 @@ namespace QuataTro.UI.LS2100
 			LS2100DownloadWizard wizard = m_Wizard as LS2100DownloadWizard;
 			ILS2100Device device = wizard.Device;
 			IErrorContext ec = ((ComponentFrameWnd) wizard.Owner as ControllerFrameWnd).ErrorContext;
+
+			// An abort is confirmed first; No leaves the running scan and its controls as they are.
+			if(m_ScanInProgress)
+			{
+				// Confirm the action
+				string question = ComponentUIResources.QuestionAbortScan;
+				if(MessageBox.Show(this, question, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
+				{
+					return;
+				}
+			}
 
 			// The enabled and visible states follow whether a thread exists; during a scan the
 			// controls are disabled and the progress bar is shown.
@@ -857,13 +873,6 @@ namespace QuataTro.UI.LS2100
 			}
 			else
 			{
-				// Confirm the action
-				string question = ComponentUIResources.QuestionAbortScan;
-				if(MessageBox.Show(this, question, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
-				{
-					return;
-				}
-			
 				// Abort the scan
 				if(m_ScanInProgress == true)
 				{
@@ -914,9 +923,10 @@ namespace QuataTro.UI.LS2100
 			{
 				INetworkAdapter adapter = device.NetworkAdapters[0];
 
-				// Let scan know what is going on by updateing progress bar text
+				// Let scan know what is going on by updateing progress bar text; the label belongs to
+				// the UI thread, so the text is set there.
 				string progressText = String.Format(ComponentUIResources.ScanningForDownloadNeeded, device.Name, device.ChannelName(channel));
-				m_ScanProgressText.Text = progressText;
+				m_ScanProgressText.BeginInvoke(new MethodInvoker(delegate { m_ScanProgressText.Text = progressText; }));
 
 				// check ld modules
 				FillOutDownloadInfoForController(device, channel, dlInfoArray[channel]);
@@ -926,7 +936,7 @@ namespace QuataTro.UI.LS2100
 				m_ScanProgressBar.PerformStep();
 
                 // Do a refresh so we don't hang so long on a refresh as reading the file's bangs in takes a while
-                this.Refresh();
+                this.BeginInvoke(new MethodInvoker(this.Refresh));
 			}
 		}
 
@@ -1066,12 +1076,12 @@ namespace QuataTro.UI.LS2100
 									StringBuilder baseloadVerSb = new StringBuilder(baseloadPath.Substring(baseloadPath.Length - 8));
 
 									// add dots
-									baseloadVerSb.Insert(3, '.');
-									// The last eight characters get dots at index 3 and then 6,
+									baseloadVerSb.Insert(4, '.');
+									// The last eight characters get dots at index 4 and then 7,
 									// the second index counting the first dot: "03080204" becomes
-									// "030.80.204". That text must match the reported revision
+									// "0308.02.04". That text must match the reported revision
 									// exactly.
-									baseloadVerSb.Insert(6, '.');
+									baseloadVerSb.Insert(7, '.');
 
 									string baseloadVersion = baseloadVerSb.ToString();
 									dlInfo.NeedsBaseLoad = (baseloadVersion == rev.Revision)
@@ -1295,9 +1305,8 @@ namespace QuataTro.UI.LS2100
 				}
 				else
 				{
-					// Equal checksums map to NoMatchingFilesFound, not No, so they show the same
-					// state image as an unchecked item.
-					di.NeedsDspParameters = NeedsDownloadState.NoMatchingFilesFound;
+					// Equal checksums need no parameter download.
+					di.NeedsDspParameters = NeedsDownloadState.No;
 				}
 			}
 

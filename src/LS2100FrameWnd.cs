@@ -2153,6 +2153,10 @@ namespace QuataTro.UI.LS2100 {
 			// The "DDRUpdate" global is set for the whole operation and always removed in finally.
 			ToolboxGlobal.Values.SetValue("DDRUpdate", true);
 			bool bForceUpload = false;
+			// The temporary folder and its build context are released in finally, also after an
+			// exception.
+			string path = null;
+			BuildContext context = null;
 			try 
 			{
 				if(!Device.DeviceConnection.IsConnected)
@@ -2174,6 +2178,9 @@ namespace QuataTro.UI.LS2100 {
 			      if(!ret.OK) {
 				      this.ErrorContext.ReportError(new Locator(Text), ErrorType.Error,
 					                              ret.Message);
+				      if (!bOnlineFlag) {
+					      Device.DeviceConnection.Disconnect();
+				      }
 				      return;
 			      }
 			      // A different major revision on the device blocks the update entirely. A
@@ -2214,12 +2221,12 @@ namespace QuataTro.UI.LS2100 {
 				      ControllerUIResources.StartingDynamicDataRecorderDownload);
 			      // GetTempFileName creates a file, so it is deleted and the same path is reused
 			      // as a directory, with a Controller subfolder, for the build context.
-			      string path = FileUtils.GetTempFileName();
+			      path = FileUtils.GetTempFileName();
 			      File.Delete(path);
 			      Directory.CreateDirectory(path);
 			      string deviceDir = Path.Combine(path, "Controller");
 			      Directory.CreateDirectory(deviceDir);
-			      BuildContext context = BuildContext.Create(path);
+			      context = BuildContext.Create(path);
 			      this.ErrorContext = context;
 			      if(Device.DownloadDdrConfig(this.ErrorContext)) {
 				      string name = ControllerUIResources.DynamicDataRecorders + " " + 
@@ -2235,7 +2242,6 @@ namespace QuataTro.UI.LS2100 {
 				      m_AuxTabs.ActivateLogTab();
 			      }
 			      context.CloseLog(this.Device.WorkingDirectory );
-			      Directory.Delete(path, true);
 			} 
 			catch(Exception up) {
 				this.ErrorContext.ReportError(new Locator(Text), 
@@ -2245,6 +2251,12 @@ namespace QuataTro.UI.LS2100 {
 			finally 
 			{
 			  ToolboxGlobal.Values.Remove("DDRUpdate");
+			  if (context != null) {
+				  context.Dispose();
+			  }
+			  if (path != null && Directory.Exists(path)) {
+				  Directory.Delete(path, true);
+			  }
 			}
 			// The connection is always dropped. It is reopened only if the device was online
 			// before, so a temporary connection never stays open.
@@ -2430,6 +2442,9 @@ namespace QuataTro.UI.LS2100 {
 				}
 				else if(m_TabControl.SelectedTab == m_DiagramsTab) {
 					vui = m_Metaview; 
+				}
+				else if(m_TabControl.SelectedTab == m_EgdTab) {
+					vui = m_ProtocolEditControl;
 				}
 				else if(m_TabControl.SelectedTab == m_ModbusSlaveTab) {
 					vui = m_ModbusSlaveControl; 

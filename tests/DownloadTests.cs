@@ -54,7 +54,7 @@ namespace LS2100.Tests
 					"AppMajorRevision=" + d.MajorRevision.Seconds, "AppMinorRevision=" + d.MinorRevision.Seconds,
 					"FlashMajorRevision=" + d.MajorRevision.Seconds, "FlashMinorRevision=" + d.MinorRevision.Seconds,
 					"DdrRevision=" + d.DynamicDataRecorders.DdrRevision.Seconds, "FirmwareRevision=0100000",
-					"BaseLoadRevision=010.00.001", "DspFirmwareType=" + dsp.FirmwareIdent,
+					"BaseLoadRevision=0100.00.01", "DspFirmwareType=" + dsp.FirmwareIdent,
 					"DspFirmwareVersion=" + d.ProductVersion, "BootMonitorVersion=" + dsp.BootMonitorVersion,
 					"CatalogName=Drive1", "ParameterChecksum=" + d.DspConfig.ParameterChecksum, "ControlStateCode=DA" };
 				Ts.WriteController(d, current.Concat(changes).ToArray());
@@ -159,8 +159,14 @@ namespace LS2100.Tests
 				wizard.NextOrFinishButton.PerformClick();
 			}
 			Button scan = ScanButton(wizard);
+			// The scan thread's progress text reaches the label on the UI thread.
+			Label progress = Find<Label>(wizard, l => l.Name == "m_ScanProgressText");
+			bool offUiThread = false;
+			progress.TextChanged += delegate { offUiThread |= progress.InvokeRequired; };
 			scan.PerformClick();
 			Pump(() => scan.Text == GlobalResources.Scan);
+			Assert.False(offUiThread);
+			Assert.Equal(string.Format(UI.ScanningForDownloadNeeded, e.Device.Name, e.Device.ChannelName(0)), progress.Text);
 			return wizard;
 		}
 
@@ -258,7 +264,7 @@ namespace LS2100.Tests
 		private static LS2100DownloadWizard ToDownloadPage(Editor e, DialogResult startAnswer)
 		{
 			e.Menu("Build");
-			e.Controller("BaseLoadRevision=000.00.000", "FirmwareRevision=0000000", "ParameterChecksum=1");
+			e.Controller("BaseLoadRevision=0000.00.00", "FirmwareRevision=0000000", "ParameterChecksum=1");
 			LS2100DownloadWizard wizard = Scan(e);
 			Assert.Equal("BFAp", Selected(wizard.DownloadInfo[e.Device][0]));
 			wizard.NextOrFinishButton.PerformClick();
@@ -275,7 +281,7 @@ namespace LS2100.Tests
 			{
 				Pump(() => wizard.NextOrFinishButton.Enabled);
 				ControllerState state = e.State;
-				Assert.Equal("010.00.001", state.BaseLoadRevision);
+				Assert.Equal("0100.00.01", state.BaseLoadRevision);
 				Assert.Equal("0100000", state.FirmwareRevision);
 				Assert.Equal(e.Device.MinorRevision.Seconds, state.AppMinorRevision);
 				Assert.Equal(e.Device.DspConfig.ParameterChecksum, state.ParameterChecksum);
@@ -303,7 +309,7 @@ namespace LS2100.Tests
 				}
 				Pump(() => wizard.NextOrFinishButton.Enabled);
 				ControllerState state = e.State;
-				Assert.Equal("010.00.001", state.BaseLoadRevision);
+				Assert.Equal("0100.00.01", state.BaseLoadRevision);
 				Assert.Equal("0000000", state.FirmwareRevision);
 				Assert.Equal(1u, state.ParameterChecksum);
 				Assert.Contains(UI.DownloadAbortedByUser, e.Log);

@@ -54,6 +54,8 @@ namespace LS2100.Tests
 					}
 					Assert.True(frame.NavigateToPhase2(frame.Device.Location, 0));
 					Assert.Equal("m_GeneralTab", tabs.SelectedTab.Name);
+					tabs.SelectedTab = Field<TabPage>(frame, "m_EgdTab");
+					Assert.Null(Record.Exception(() => frame.CurrentLocation));
 
 					using (new ModalAnswer(form => Fill(form, "Flow_Rated")))
 						Call(frame, "OnEditFind");

@@ -138,15 +138,15 @@ namespace QuataTro.Comm.Controller
 			return productVersion.Substring(1, 2) + productVersion.Substring(4, 2) + productVersion.Substring(7, 3);
 		}
 
-		/// <summary>The last eight characters of the image's file name with dots at 3 and 6 ("03080204" gives "030.80.204").</summary>
+		/// <summary>The last eight characters of the image's file name with dots at 4 and 7 ("03080204" gives "0308.02.04").</summary>
 		private static string BaseLoadRevision(string imagePath)
 		{
 			string name = Path.GetFileNameWithoutExtension(imagePath);
 			if (name.Length <= 8)
 				return name;
 			StringBuilder sb = new StringBuilder(name.Substring(name.Length - 8));
-			sb.Insert(3, '.');
-			sb.Insert(6, '.');
+			sb.Insert(4, '.');
+			sb.Insert(7, '.');
 			return sb.ToString();
 		}
 

@@ -26,7 +26,7 @@ namespace QuataTro.Comm.Controller
 	/// DdrRevision=0                       dynamic data recorder revision (Unix seconds)
 	/// FirmwareProductName=LS2100          name reported with the firmware revision (LS2100 or MK6E)
 	/// FirmwareRevision=0100000            firmware revision, digits of the product version (V01.00.000)
-	/// BaseLoadRevision=                   base load revision as the download scan derives it from the image name
+	/// BaseLoadRevision=0100.00.01         base load revision, as the scan reads it from the image name (BaseLoad_01000001.mla)
 	/// DspFirmwareType=                    DSP firmware ident (DspPatternProperties.FirmwareIdent)
 	/// DspFirmwareVersion=                 DSP firmware version (the device's product version)
 	/// DspFirmwareDate=2024-01-01 00:00:00

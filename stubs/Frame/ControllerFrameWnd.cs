@@ -302,15 +302,7 @@ namespace QuataTro.UI.Controller
 		{
 			if (m_Navigating || m_Device == null)
 				return;
-			object current;
-			try
-			{
-				current = CurrentLocation;
-			}
-			catch (GEFatalException)
-			{
-				return; // the selected tab has no location
-			}
+			object current = CurrentLocation;
 			Locator loc = current as Locator;
 			if (loc == null && current is IDeviceInfo)
 				loc = ((IDeviceInfo)current).Location;
