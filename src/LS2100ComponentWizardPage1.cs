@@ -45,8 +45,9 @@ namespace QuataTro.UI.LS2100
 			// This call is required by the Windows Form Designer.
 			InitializeComponent();
 
-			// Only the first product type supplies the versions, the descriptor's versions and the
-			// subtype. Choosing another type in the combo changes none of these.
+			// The first product type supplies the versions, the descriptor's versions and the
+			// subtype until a type is chosen in the combo; comboBoxType_SelectedIndexChanged then
+			// takes them from the chosen type.
 			bool first = true;
 			foreach (IProductTypeInfo productInfo in Descriptor.ProductTypesInfo)
 			{
@@ -166,6 +167,7 @@ namespace QuataTro.UI.LS2100
 			this.comboBoxType.Sorted = true;
 			this.comboBoxType.TabIndex = 15;
 			this.validator1.SetValidatorType(this.comboBoxType, QuataTro.Util.Validator.ValidatorType.String);
+			this.comboBoxType.SelectedIndexChanged += new System.EventHandler(this.comboBoxType_SelectedIndexChanged);
 			// 
 			// label1
 			// 
@@ -336,6 +338,25 @@ namespace QuataTro.UI.LS2100
 			// invalid.
 			Wizard.NextOrFinishButton.Enabled = this.validator1.InvalidCount == 0;
 		}	
+
+		private void comboBoxType_SelectedIndexChanged(object sender, System.EventArgs e)
+		{
+			// The shown type supplies the versions, with the newest selected, and the subtype.
+			foreach (IProductTypeInfo productInfo in Descriptor.ProductTypesInfo)
+			{
+				if (productInfo.ProductDescription == (string) comboBoxType.SelectedItem)
+				{
+					comboBoxVersion.Items.Clear();
+					foreach(string version in productInfo.Versions)
+					{
+						comboBoxVersion.Items.Add(version);
+					}
+					comboBoxVersion.SelectedIndex = comboBoxVersion.Items.Count - 1;
+					Descriptor.SetVersions(productInfo);
+					ProductSubType = Path.GetFileName(productInfo.ProductDirectory);
+				}
+			}
+		}
 		#endregion
 	}
 }

@@ -140,9 +140,9 @@ namespace QuataTro.UI.LS2100
 						}
 						catch(GEException e)
 						{
-							// A failure here is shown but still lets the wizard advance, and later
-							// checked items are skipped.
+							// A failure here is shown and keeps the wizard on this page.
 							ExceptionMessageBox.Show(e);
+							return false;
 						}
 					}
 				}

@@ -76,13 +76,14 @@ namespace QuataTro.UI.LS2100
         {
             if (disposing)
             {
-                // Document is read here without a null check, so it must be set before the control
-                // is disposed.
-                if (Document.CTS != null)
+                // A control disposed before any document was assigned has no handlers to remove.
+                if (Document != null && Document.CTS != null)
                 {
                     Document.CTS.OnRedo -= new ChangeTrackingEventHandler(OnChangeTrackingRedo);
                     Document.CTS.OnUndo -= new ChangeTrackingEventHandler(OnChangeTrackingUndo);
                 }
+                if (m_Device != null)
+                    m_Device.Protection.Authorized -= new QuataTro.Automation.AuthorizedEventHandler(OnAuthorized);
 
                 if (components != null)
                 {
@@ -101,14 +102,21 @@ namespace QuataTro.UI.LS2100
             set
             {
                 // Setting the same device again skips the rebuild, which would otherwise clear the
-                // tree and add another Authorized handler.
+                // tree and add another Authorized handler. The handler on the previous device is
+                // removed.
                 if (m_Device == value)
                     return;
 
+                if (m_Device != null)
+                    m_Device.Protection.Authorized -= new QuataTro.Automation.AuthorizedEventHandler(OnAuthorized);
                 m_Device = value;
                 
+				// Without a device the tree is emptied, so no node of the previous device is left.
 				if (m_Device == null)
+				{
+					m_GenTreeView.Nodes.Clear();
 					return;
+				}
 
                 LoadTreeView();
             }
@@ -134,7 +142,7 @@ namespace QuataTro.UI.LS2100
             TreeNodeEx attribsNode = new TreeNodeEx(m_AttribsText);
             attribsNode.Tag = m_Device.DeviceAttributes;
             genRootNode.Nodes.Add(attribsNode);
-            // This handler is added on every tree load and is never removed.
+            // This handler is added on every tree load; the Device setter and Dispose remove it.
             m_Device.Protection.Authorized += new QuataTro.Automation.AuthorizedEventHandler(OnAuthorized);
 
             TreeNodeEx requisitionNode = new TreeNodeEx(m_ReqInfoText);
@@ -735,6 +743,7 @@ namespace QuataTro.UI.LS2100
                         break;
                     }
                 }
+                dialog.Dispose();
             }
 
 			try

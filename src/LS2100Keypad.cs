@@ -476,14 +476,13 @@ namespace QuataTro.UI.LS2100
         }
 
         /// <summary>
-        /// Only the blower labels are hidden; keyChangeBlower stays visible.
+        /// Only the blower labels are hidden; keyChangeBlower stays visible. They are hidden also
+        /// while the keypad itself is not shown yet.
         /// </summary>
         public void HideBlowerControls()
         {
-            if ( m_lblBlowerSelected.Visible) {
-                m_lblBlowerSelected.Visible = false;
-                m_lblBlowerRunning.Visible = false;
-            }
+            m_lblBlowerSelected.Visible = false;
+            m_lblBlowerRunning.Visible = false;
         }
 
         public void ShowBlowerControls()

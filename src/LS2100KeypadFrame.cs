@@ -403,6 +403,7 @@ namespace QuataTro.UI.LS2100
 		/// </summary>
 		private bool StartLiveData()
 		{
+			StopLiveData();	// a list started before is released first
 			m_LiveList = ((IDspDevice)m_Device).DspCommandConnection.LiveData.AddList(null); // create live data list
 			if (m_LiveList == null)
 			{
@@ -427,9 +428,8 @@ namespace QuataTro.UI.LS2100
 				// are not started here.
 				m_LiveList.Start(500);	// start live clients
 			}
-			// Returns the current online flag, not whether polling started, so a list created
-			// while offline still reports false.
-			return m_Online;
+			// Returns whether polling started, that is whether the device is connected.
+			return m_Device.DeviceConnection.IsConnected;
 		}
 
 		/// <summary>

@@ -17,6 +17,7 @@ namespace QuataTro.UI.LS2100
 		public override IOptionsData Clone()
 		{
 			LS2100Options clone = new LS2100Options();
+			clone.Copy(this);
 			return clone;
 		}
 
@@ -62,7 +63,7 @@ namespace QuataTro.UI.LS2100
 				
 				// Every time somebody wants to enable the expert mode they have to enter
 				// the password.
-				if ( ! m_ExpertMode)
+				if (value && ! m_ExpertMode)
 				{
 					// The dialog repeats after a wrong password. Cancelling returns without
 					// changing the mode.

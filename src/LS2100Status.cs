@@ -261,6 +261,7 @@ namespace QuataTro.UI.LS2100
                         + reasonCodeDef.Reason;
                     editor.UserText = reasonCodeDef.Help;
                     editor.ShowDialog();
+                    editor.Dispose();
                 }
             }
             else if (clickedItem.Text == ComponentUIResources.ControllerDiagnostic)
@@ -326,6 +327,7 @@ namespace QuataTro.UI.LS2100
                                 new ComboDeviceFaultDialog(Device, connDsp, true);
 
                             fDialog.ShowDialog();
+                            fDialog.Dispose();
                         }
                         else
                         {
@@ -580,6 +582,11 @@ namespace QuataTro.UI.LS2100
             m_StatusTab.AlertState = StatusTab.AlertType.None;
             m_ConnectedLabel.Text = "";
             this.m_ReasonCode_R = 0;
+            // The heartbeat starts again from no sample, so it is not trusted until it is seen
+            // to increment on the new lists.
+            m_HeartBeat_R = -1;
+            m_HeartBeat_R_OK = HeartBeatState.NotHealthy;
+            m_NumberOfUnhealthyTicks = 0;
             ClearListViewSubItems();
         }
 
@@ -876,6 +883,8 @@ namespace QuataTro.UI.LS2100
                                 }
                                 else
                                 {
+                                    // A valid sample ends a run of unhealthy ticks.
+                                    m_NumberOfUnhealthyTicks = 0;
                                     // Incrementing needs a previous value (-1 means none yet) that
                                     // differs from this one. So the first sample after start
                                     // always counts as NotIncrementing and raises a warning. Any

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using QuataTro.Automation;
 using QuataTro.UI.LS2100;
@@ -96,6 +97,37 @@ namespace LS2100.Tests
 				wizard.ButtonCancel.PerformClick();
 				Assert.Empty(Directory.GetFileSystemEntries(ts.Folder));
 			}
+		}
+
+		[Fact]
+		public void TheShownProductTypeSuppliesTheVersionsAndTheSubtype()
+		{
+			// A second product type for this test: "LS2100 basic" sorts first in the type combo,
+			// after "Std" in the install folder.
+			string basic = Path.Combine(InstallInfo.LS2100Directory, "basic");
+			Directory.CreateDirectory(Path.Combine(basic, "V03.00.000"));
+			File.Copy(Path.Combine(InstallInfo.LS2100Directory, "Std", "V02.00.000", "Template.xml"), Path.Combine(basic, "V03.00.000", "Template.xml"));
+			try
+			{
+				using (TempSystem ts = new TempSystem())
+				using (LS2100ComponentWizard wizard = new LS2100ComponentWizard(ts.Workspace))
+				{
+					wizard.Show();
+					ComboBox type = Find<ComboBox>(wizard, "comboBoxType");
+					ComboBox version = Find<ComboBox>(wizard, "comboBoxVersion");
+					Assert.Equal("LS2100 basic", type.Text);
+					Assert.Equal("V03.00.000", version.Text);
+
+					type.SelectedItem = "LS2100 Std";
+					Assert.Equal(new object[] { "V01.00.000", "V02.00.000" }, version.Items.Cast<object>());
+					Find<TextBox>(wizard, "textBoxName").Text = "Drive1";
+					wizard.NextOrFinishButton.PerformClick();
+					Assert.Equal("Std", wizard.Device.ProductSubType);
+					Assert.Equal("V02.00.000", wizard.Device.ProductVersion);
+					wizard.ButtonCancel.PerformClick();
+				}
+			}
+			finally { Directory.Delete(basic, true); }
 		}
 
 		[Fact]

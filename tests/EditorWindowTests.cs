@@ -71,6 +71,24 @@ namespace LS2100.Tests
 		}
 
 		[Fact]
+		public void GeneralTabLetsGoOfItsDeviceAndDisposesWithoutADocument()
+		{
+			new LS2100GeneralEditControl().Dispose();
+			using (TempSystem ts = new TempSystem())
+			{
+				ts.AddDevice("Drive1");
+				LS2100FrameWnd frame = Open(ts, "Drive1");
+				try
+				{
+					LS2100GeneralEditControl general = Find<LS2100GeneralEditControl>(frame);
+					general.Device = null;
+					Assert.Empty(Find<TreeViewEx>(general).Nodes);
+				}
+				finally { Close(frame); }
+			}
+		}
+
+		[Fact]
 		public void AdapterZeroAddressChangeWarnsWhenUnreachableAndDropsTheConnection()
 		{
 			using (TempSystem ts = new TempSystem())

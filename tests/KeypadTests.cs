@@ -27,6 +27,9 @@ namespace LS2100.Tests
 				Rig.Tick(window);
 				Assert.True(keypad.Connected);
 				Assert.True(Rig.Key(keypad, LS2100ComponentUIResources.ChangePump).Enabled);
+				window.Online = false;
+				window.Online = true;
+				Assert.True(window.Online);
 
 				rig.Frame.Online = false;
 				Rig.Tick(window);
@@ -155,6 +158,7 @@ namespace LS2100.Tests
 				Rig.Tick(window);
 				Assert.Equal("Discharge Pressure", keypad.Readout[0].Description);
 				Assert.Equal("180.5 bar", keypad.Readout[0].Value);
+				Assert.Equal(1, rig.KeypadLiveLists());
 			}
 		}
 
@@ -186,6 +190,17 @@ namespace LS2100.Tests
 			public ControllerState Controller()
 			{
 				return ControllerState.Open(Device);
+			}
+
+			/// <summary>The live lists of the device's connection that have no client (the keypad window's).</summary>
+			public int KeypadLiveLists()
+			{
+				const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+				int count = 0;
+				foreach (object list in (System.Collections.IList)typeof(LiveData).GetField("m_Lists", Private).GetValue(Device.DeviceConnection.LiveData))
+					if (typeof(LiveClientList).GetField("m_Client", Private).GetValue(list) == null)
+						count++;
+				return count;
 			}
 
 			/// <summary>Clicks the menu item, as a user picks it.</summary>

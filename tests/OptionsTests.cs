@@ -31,5 +31,13 @@ namespace LS2100.Tests
 				Assert.Contains(answer.Seen, s => s.Contains(GlobalResources.IncorrectPassword));
 			}
 		}
+
+		[Fact]
+		public void CloneKeepsTheSettings()
+		{
+			LS2100Options options = new LS2100Options();
+			options.ShowAbbreviatedNames = true;
+			Assert.True(((LS2100Options)options.Clone()).ShowAbbreviatedNames);
+		}
 	}
 }

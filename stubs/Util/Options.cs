@@ -96,7 +96,6 @@ namespace QuataTro.Util
 					if (original == null || !original.HasOptions)
 						continue;
 					OptionsData copy = (OptionsData)original.Clone();
-					copy.Copy(original);
 					m_Originals.Add(original);
 					m_Copies.Add(copy);
 					m_Pages.Items.Add(original.DisplayName);
