@@ -45,8 +45,8 @@ namespace QuataTro.UI.LS2100
 			// Each channel of the device gets its own entry, so the array length equals the
 			// redundancy count. Every entry starts as needing offline app code, and the download
 			// pages work from that state.
-			m_DownloadInfo[m_Device] = new DownloadInfo[(int)m_Device.Redundancy];
-			for ( int controller = 0; controller < (int)m_Device.Redundancy; controller++ )
+			m_DownloadInfo[m_Device] = new DownloadInfo[m_Device.Redundancy];
+			for ( int controller = 0; controller < m_Device.Redundancy; controller++ )
 			{
 				this.m_DownloadInfo[m_Device][controller] = new DownloadInfo();
 				this.m_DownloadInfo[m_Device][controller].NeedsOfflineAppCode = NeedsDownloadState.Always;
@@ -94,10 +94,9 @@ namespace QuataTro.UI.LS2100
 			int channel = 0;
 
 			// The channel is the one the network adapter maps from the device's current connection
-			// address. Only the first adapter is asked, and the result stays 0 when that adapter
-			// is not an INetworkAdapter.
-			IPAddress address = ((IDevice)m_Device).DeviceConnection.IPAddress;
-			INetworkAdapter networkAdapater = ((IDevice)m_Device).NetworkAdapters[0] as INetworkAdapter;
+			// address. Only the first adapter is asked, and the result stays 0 when there is none.
+			IPAddress address = m_Device.DeviceConnection.IPAddress;
+			INetworkAdapter networkAdapater = m_Device.NetworkAdapters[0];
 			
 			if ( networkAdapater != null )
 				channel = networkAdapater.ChannelNumber(address);
@@ -130,8 +129,8 @@ namespace QuataTro.UI.LS2100
 
 			// This rebuilds the same per-channel array that the Load handler builds. Any results
 			// stored under this device before this point are replaced with fresh entries.
-			m_DownloadInfo[m_Device] = new DownloadInfo[(int)m_Device.Redundancy];
-			for ( int controller = 0; controller < (int)m_Device.Redundancy; controller++ )
+			m_DownloadInfo[m_Device] = new DownloadInfo[m_Device.Redundancy];
+			for ( int controller = 0; controller < m_Device.Redundancy; controller++ )
 			{
 				this.m_DownloadInfo[m_Device][controller] = new DownloadInfo();
 				this.m_DownloadInfo[m_Device][controller].NeedsOfflineAppCode = NeedsDownloadState.Always;
@@ -154,7 +153,7 @@ namespace QuataTro.UI.LS2100
 				//  saving if any app codes were downloaded
 				foreach ( DownloadInfo info in m_DownloadInfo[m_Device] )
 				{
-					if ( (bool)info.AppCodeDownloaded )
+					if ( info.AppCodeDownloaded )
 					{
 						anyAppCodeDownloaded = true;
 					}
@@ -163,7 +162,7 @@ namespace QuataTro.UI.LS2100
 				if ( anyAppCodeDownloaded )
 				{
 					// this will just save the .gcs file
-					((ISystemComponentInternal)(object)m_Device).SaveRootFileOnly();
+					((ISystemComponentInternal)m_Device).SaveRootFileOnly();
 				}
 			}
 			catch (Exception exception)

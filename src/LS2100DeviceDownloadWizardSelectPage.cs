@@ -370,7 +370,7 @@ namespace QuataTro.UI.LS2100
 								{
 									// The boot loader node is built only in expert mode, even when
 									// a download is needed.
-									if(((IDspDevice)device).DspConfig.ExpertMode)
+									if(device.DspConfig.ExpertMode)
 									{
 										TreeNode checkNode = dspController.Nodes.Add(m_DspBootLoaderText);
 										checkNode.Tag = device;
@@ -788,7 +788,7 @@ namespace QuataTro.UI.LS2100
 					// Figure out how many errors may have occured on controller scan					
 					LS2100DownloadWizard wizard = m_Wizard as LS2100DownloadWizard;
 					
-					IErrorContext ec = ((ComponentFrameWnd) wizard.Owner as ControllerFrameWnd).ErrorContext;					
+					IErrorContext ec = (wizard.Owner as ControllerFrameWnd).ErrorContext;					
 					// The error count before the scan was stored at its start; only errors added
 					// since then are reported, e.g. 5 before and 7 after shows 2.
 					if(ec.Errors > m_ErrorsBeforeScan)
@@ -810,7 +810,7 @@ namespace QuataTro.UI.LS2100
 		{
 			LS2100DownloadWizard wizard = m_Wizard as LS2100DownloadWizard;
 			ILS2100Device device = wizard.Device;
-			IErrorContext ec = ((ComponentFrameWnd) wizard.Owner as ControllerFrameWnd).ErrorContext;
+			IErrorContext ec = (wizard.Owner as ControllerFrameWnd).ErrorContext;
 
 			// An abort is confirmed first; No leaves the running scan and its controls as they are.
 			if(m_ScanInProgress)
@@ -857,7 +857,7 @@ namespace QuataTro.UI.LS2100
 				}
 				// The progress range is the redundancy count, but the scan only steps once for
 				// channel 0.
-				m_ItemsToCheck = (int) device.Redundancy;
+				m_ItemsToCheck = device.Redundancy;
 				m_ScanProgressBar.SetRange(0, m_ItemsToCheck, 0);
 
 				// Figure out how many scan errors exist now so after scan we can tell if scan error occured
@@ -915,7 +915,7 @@ namespace QuataTro.UI.LS2100
 		{			
 			LS2100DownloadWizard wizard = m_Wizard as LS2100DownloadWizard;
 			ILS2100Device device = wizard.Device;
-			IErrorContext ec = ((ComponentFrameWnd) wizard.Owner as ControllerFrameWnd).ErrorContext;
+			IErrorContext ec = (wizard.Owner as ControllerFrameWnd).ErrorContext;
 
 			// start doing scan
 			int channel = 0;

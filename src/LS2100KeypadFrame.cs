@@ -224,7 +224,7 @@ namespace QuataTro.UI.LS2100
 			//
 			for (int i=0; i<NumberOfVars; i++)
 			{
-				ILiveClientVar cv = (ILiveClientVar)m_LiveVariables[i];
+				ILiveClientVar cv = m_LiveVariables[i];
 				if (cv != null)
 				{
 					ILiveValueSample lv = cv.GetCurrentValue();
@@ -249,10 +249,10 @@ namespace QuataTro.UI.LS2100
 							IDspVariable flowvar = cv.Variable as IDspVariable;
 							if (flowvar != null)
 							{
-								IDspScaleGroup sg = ((IDspDevice)m_Device).DspConfig.DspScaleGroupDict[flowvar.ScaleGroup];
+								IDspScaleGroup sg = m_Device.DspConfig.DspScaleGroupDict[flowvar.ScaleGroup];
 								if ((sg != null) && (sg.BaseParameter != null))
 								{
-									IDspParameter basepar = ((IDspDevice)m_Device).DspConfig.ParameterList[sg.BaseParameter];
+									IDspParameter basepar = m_Device.DspConfig.ParameterList[sg.BaseParameter];
 									if (basepar != null)
 									{
 										// double.Parse uses the current culture and throws on a
@@ -357,8 +357,8 @@ namespace QuataTro.UI.LS2100
 			m_Variables = new IDspVariable[NumberOfVars];
 			m_LiveVariables = new ILiveClientVar[NumberOfVars];
 			IDspParameter[] pars = new IDspParameter[NumberOfVars];
-			IDspParameterList parlist = ((IDspDevice)m_Device).DspConfig.ParameterList;
-			IDspVariableList varlist = ((IDspDevice)m_Device).DspConfig.VariableList;
+			IDspParameterList parlist = m_Device.DspConfig.ParameterList;
+			IDspVariableList varlist = m_Device.DspConfig.VariableList;
 			IDspVariable var = null;
 
 			for (int i=0; i<NumberOfVars; i++)
@@ -375,7 +375,7 @@ namespace QuataTro.UI.LS2100
 				}
 				else
 				{
-					IDspParameter par = parlist[string.Format("Kd_Met_{0}_Adr",(i+1))] as IDspParameter;
+					IDspParameter par = parlist[string.Format("Kd_Met_{0}_Adr",(i+1))];
 					if (par != null)
 					{
 						pars[i] = par;
@@ -404,7 +404,7 @@ namespace QuataTro.UI.LS2100
 		private bool StartLiveData()
 		{
 			StopLiveData();	// a list started before is released first
-			m_LiveList = ((IDspDevice)m_Device).DspCommandConnection.LiveData.AddList(null); // create live data list
+			m_LiveList = m_Device.DspCommandConnection.LiveData.AddList(null); // create live data list
 			if (m_LiveList == null)
 			{
 				return false;
@@ -454,7 +454,7 @@ namespace QuataTro.UI.LS2100
 			if (!keypad1.Connected)
 				return;
 
-			((IDspDevice)m_Device).DspCommandConnection.ControlCommand(cmd, null);
+			m_Device.DspCommandConnection.ControlCommand(cmd, null);
 		}
 		#endregion
 
