@@ -240,15 +240,15 @@ namespace QuataTro.UI.LS2100
 						return false;
 				}
 			}
-			catch(Exception gex)
+			catch(Exception ex)
 			{
 				// Fatal exceptions propagate. Any other failure closes the DSP command connection,
 				// shows the error and returns false.
-				if (gex is GEFatalException)
+				if (ex is GEFatalException)
 					throw;
 
 				device.DspCommandConnection.Disconnect();
-				ExceptionMessageBox.Show(owner, gex);
+				ExceptionMessageBox.Show(owner, ex);
 				return false;
 			}
 

@@ -96,10 +96,10 @@ namespace QuataTro.UI.LS2100
 			// The channel is the one the network adapter maps from the device's current connection
 			// address. Only the first adapter is asked, and the result stays 0 when there is none.
 			IPAddress address = m_Device.DeviceConnection.IPAddress;
-			INetworkAdapter networkAdapater = m_Device.NetworkAdapters[0];
+			INetworkAdapter networkAdapter = m_Device.NetworkAdapters[0];
 			
-			if ( networkAdapater != null )
-				channel = networkAdapater.ChannelNumber(address);
+			if ( networkAdapter != null )
+				channel = networkAdapter.ChannelNumber(address);
 	   
 			return channel;
 		}

@@ -645,9 +645,9 @@ namespace QuataTro.UI.LS2100
 					m_ItemProgressBar.LabelText = dspText;
 
 					device.ErrorContext.ReportError(device.Location, ErrorType.Other, dspText);
-					bool dl = Dsp.DspCommUI.DownloadFirmware(device, device.DspCommandConnection, filePath, m_ItemProgressBar);
+					bool downloaded = Dsp.DspCommUI.DownloadFirmware(device, device.DspCommandConnection, filePath, m_ItemProgressBar);
 
-					if (dl)
+					if (downloaded)
 						devDLInfos[connectedChannel].DspBootLoaderDownloaded = true;
 					else
 						devDLInfos[connectedChannel].ErrorsOccurred = true;
@@ -694,8 +694,8 @@ namespace QuataTro.UI.LS2100
 					m_ItemProgressBar.LabelText = dspText;
 
 					device.ErrorContext.ReportError(device.Location, ErrorType.Other, dspText);
-					bool dl = Dsp.DspCommUI.DownloadFirmware(device, device.DspCommandConnection, filePath, m_ItemProgressBar);
-					if (dl)
+					bool downloaded = Dsp.DspCommUI.DownloadFirmware(device, device.DspCommandConnection, filePath, m_ItemProgressBar);
+					if (downloaded)
 						devDLInfos[connectedChannel].DspFirmwareDownloaded = true;
 					else
 						devDLInfos[connectedChannel].ErrorsOccurred = true;

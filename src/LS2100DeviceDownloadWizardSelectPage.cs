@@ -260,8 +260,8 @@ namespace QuataTro.UI.LS2100
 					}
 
 					// controller
-					string contollerStr = String.Format(ComboDeviceUIResources.Controller, device.Name);
-					TreeNode controllerNode = this.m_DownloadItemsTreeView.Nodes.Add(contollerStr);
+					string controllerStr = String.Format(ComboDeviceUIResources.Controller, device.Name);
+					TreeNode controllerNode = this.m_DownloadItemsTreeView.Nodes.Add(controllerStr);
 					{
 						// acl 
 						string aclStr = String.Format(ComboDeviceUIResources.ACLController);
@@ -996,7 +996,7 @@ namespace QuataTro.UI.LS2100
 
 				// With online download disabled by the setting, the offline path is always marked
 				// Yes, even when the major revisions match.
-				bool IsNewPlatform = !(bool) ToolboxGlobal.Values[@"Application\MarkVIe\EnableOnlineDownload"];
+				bool onlineDownloadDisabled = !(bool) ToolboxGlobal.Values[@"Application\MarkVIe\EnableOnlineDownload"];
 
 				// check app
 				{
@@ -1009,7 +1009,7 @@ namespace QuataTro.UI.LS2100
 						? NeedsDownloadState.No
 						: NeedsDownloadState.Yes;
 
-					dlInfo.NeedsOfflineAppCode = (applRev.RunningMajorRev.Seconds == device.MajorRevision.Seconds && applRev.ActiveFlashMajorRev.Seconds == device.MajorRevision.Seconds && !IsNewPlatform)
+					dlInfo.NeedsOfflineAppCode = (applRev.RunningMajorRev.Seconds == device.MajorRevision.Seconds && applRev.ActiveFlashMajorRev.Seconds == device.MajorRevision.Seconds && !onlineDownloadDisabled)
 						? NeedsDownloadState.No
 						: NeedsDownloadState.Yes;
 

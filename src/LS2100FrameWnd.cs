@@ -2097,9 +2097,9 @@ namespace QuataTro.UI.LS2100 {
 			if (DspCommUI.ConnectToDevice(Device, this, true)) {
 				if (Device.HasActiveFaults()) {
 					using (new WaitCursor(this)) {
-						ComboDeviceFaultDialog aboutDialog = 
+						ComboDeviceFaultDialog faultDialog = 
                           new ComboDeviceFaultDialog(Device, true);
-						aboutDialog.ShowDialog();
+						faultDialog.ShowDialog();
 					}
 				} else {
 					MessageBox.Show(this, GlobalResources.NoFaultsFound,
@@ -2111,9 +2111,9 @@ namespace QuataTro.UI.LS2100 {
 		protected void OnViewFaultHistory(UICommand cmd) {
 			if (DspCommUI.ConnectToDevice(Device, this, true)) {
 				using (new WaitCursor(this)) {
-					ComboDeviceFaultDialog aboutDialog =
+					ComboDeviceFaultDialog faultDialog =
                         new ComboDeviceFaultDialog(Device, false);
-					aboutDialog.ShowDialog();
+					faultDialog.ShowDialog();
 
 
 				}
@@ -2173,8 +2173,8 @@ namespace QuataTro.UI.LS2100 {
 				}
                 
 			      ICommandReturn ret; 
-			      IApplicationRevision device;
-			      ret = Device.DeviceConnection.Cmd.GetApplicationRevision(out device);
+			      IApplicationRevision applicationRevision;
+			      ret = Device.DeviceConnection.Cmd.GetApplicationRevision(out applicationRevision);
 			      if(!ret.OK) {
 				      this.ErrorContext.ReportError(new Locator(Text), ErrorType.Error,
 					                              ret.Message);
@@ -2185,7 +2185,7 @@ namespace QuataTro.UI.LS2100 {
 			      }
 			      // A different major revision on the device blocks the update entirely. A
 			      // temporary connection is closed again.
-			      if (Device.MajorRevision.Seconds != device.RunningMajorRev.Seconds) {
+			      if (Device.MajorRevision.Seconds != applicationRevision.RunningMajorRev.Seconds) {
 				      string sMessage = ControllerUIResources.NoDdrDownloadWithMajorDiff;
 				      string sCaption = GlobalResources.Error;
 				      MessageBox.Show(sMessage, sCaption, 
@@ -2198,7 +2198,7 @@ namespace QuataTro.UI.LS2100 {
 			      if (!bForceUpload) {
 				      // A different minor revision only warns, and continuing requires Yes.
 				      // bForceUpload always starts false, so this check always runs.
-				      if (Device.MinorRevision.Seconds != device.RunningMinorRev.Seconds) {
+				      if (Device.MinorRevision.Seconds != applicationRevision.RunningMinorRev.Seconds) {
 					      string sMessage =
 						      ControllerUIResources.DdrWarnIfDownloadWithMinorDiff;
 					      string sCaption = GlobalResources.Error;
@@ -2243,10 +2243,10 @@ namespace QuataTro.UI.LS2100 {
 			      }
 			      context.CloseLog(this.Device.WorkingDirectory );
 			} 
-			catch(Exception up) {
+			catch(Exception ex) {
 				this.ErrorContext.ReportError(new Locator(Text), 
 					ErrorType.Error, 
-					"Exception in Download DDR's: " + up.ToString());
+					"Exception in Download DDR's: " + ex.ToString());
 			} 
 			finally 
 			{
@@ -2265,10 +2265,10 @@ namespace QuataTro.UI.LS2100 {
 				try {
 					Device.DeviceConnection.Connect();
 				}
-				catch(Exception sup) {
+				catch(Exception ex) {
 					this.ErrorContext.ReportError(new Locator(Text), 
 						ErrorType.Error, 
-						"Exception in Download DDR's: " + sup.ToString());
+						"Exception in Download DDR's: " + ex.ToString());
 				}
 			}
 			ComponentDoc.UpdateAllViews(Device, null, UpdateFlag.ComponentStatusChanged);
@@ -2466,10 +2466,10 @@ namespace QuataTro.UI.LS2100 {
 					return false;
 				}
 				if (m_NeverConnected) {
-					IComboDeviceConnection icon = Device.DeviceConnection as IComboDeviceConnection;
-					if (icon != null) {
-						icon.ConnectionWarningEvent += new ConnectionWarningEvent(OnConnectionWarning);
-						icon.ConnectionEvent += new ConnectionEvent(OnDeviceConnectEvent);
+					IComboDeviceConnection connection = Device.DeviceConnection as IComboDeviceConnection;
+					if (connection != null) {
+						connection.ConnectionWarningEvent += new ConnectionWarningEvent(OnConnectionWarning);
+						connection.ConnectionEvent += new ConnectionEvent(OnDeviceConnectEvent);
 					}
 					m_NeverConnected = false;
 				}

@@ -824,20 +824,20 @@ namespace QuataTro.UI.LS2100
                 // it is already unreachable or unknown, nothing is lost by the change.
                 if (IPAddressEx.IsAddressReachable(oldAddress, subnet, gateway) == Tristate.TRISTATE_TRUE)
                 {
-                    string messageMatch = null;
+                    string warningMessage = null;
                     // Two results give a warning: the new address is known to be unreachable, or
                     // reachability cannot be decided.
                     if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.TRISTATE_FALSE)
                     {
-                        messageMatch = string.Format(ComponentUIResources.NewAddressNotReachable, newValue, subnet);
+                        warningMessage = string.Format(ComponentUIResources.NewAddressNotReachable, newValue, subnet);
                     }
 
                     else if (IPAddressEx.IsAddressReachable(newAddress, subnet,gateway) == Tristate.TRISTATE_UNKNOWN)
                     {
-                        messageMatch = string.Format(ComponentUIResources.NewAddressMayNotBeNotReachable, newValue, subnet);
+                        warningMessage = string.Format(ComponentUIResources.NewAddressMayNotBeNotReachable, newValue, subnet);
                     }
 
-                    if (messageMatch != null && MessageBox.Show(this, messageMatch, Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
+                    if (warningMessage != null && MessageBox.Show(this, warningMessage, Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
                     {
                         ea.Cancel = true;
                         return;

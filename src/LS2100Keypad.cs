@@ -336,7 +336,7 @@ namespace QuataTro.UI.LS2100
             this.toolBarConnect.ShowToolTips = true;
             this.toolBarConnect.Size = new System.Drawing.Size(24, 25);
             this.toolBarConnect.TabIndex = 13;
-            this.toolBarConnect.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBar1_ButtonClick);
+            this.toolBarConnect.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBarConnect_ButtonClick);
             // 
             // buttonConnect
             // 
@@ -564,7 +564,7 @@ namespace QuataTro.UI.LS2100
         /// The toolbar button only raises Connect; Connected is not changed here, so the host must
         /// set it to update the pushed state.
         /// </summary>
-        private void toolBar1_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+        private void toolBarConnect_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
         {
             if (Connect != null) {
                 Connect(this, new System.EventArgs());

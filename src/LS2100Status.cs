@@ -604,9 +604,9 @@ namespace QuataTro.UI.LS2100
             {
                 return false;
             }
-            SysConfigState SysConfigState = default(SysConfigState);
+            SysConfigState configState = default(SysConfigState);
             ICommandReturn stat =
-                Device.DeviceConnection.Cmd.GetConfigState(ref SysConfigState);
+                Device.DeviceConnection.Cmd.GetConfigState(ref configState);
 
             // If it fails assume it is on line but starting to generate
             // error messages.
@@ -614,28 +614,28 @@ namespace QuataTro.UI.LS2100
             {
                 m_ControllerIsOnLine = true;
             }
-            // This still runs after a failed query. In that case the default SysConfigState is
+            // This still runs after a failed query. In that case the default configState is
             // compared, and the online flag already set above stays true unless a branch below
             // sets it to false.
-            if (SysConfigState == SysConfigState.UpAndRunning)
+            if (configState == SysConfigState.UpAndRunning)
             {
                 m_ControllerIsOnLine = true;
             }
-            else if (SysConfigState == SysConfigState.Failed)
+            else if (configState == SysConfigState.Failed)
             {
                 m_ControlItem.SubItems[1].ForeColor = Color.Red;
                 m_ControlItem.SubItems[1].Text = GlobalResources.Failed;
                 m_StatusTab.AlertState = StatusTab.AlertType.Trip;
                 m_ControllerIsOnLine = false;
             }
-            else if (SysConfigState == SysConfigState.LoadConfig)
+            else if (configState == SysConfigState.LoadConfig)
             {
                 m_ControlItem.SubItems[1].ForeColor = Color.DarkOrange;
                 m_ControlItem.SubItems[1].Text = GlobalResources.Loading;
                 m_StatusTab.AlertState = StatusTab.AlertType.Warning;
                 m_ControllerIsOnLine = false;
             }
-            else if (SysConfigState == SysConfigState.PowerUp)
+            else if (configState == SysConfigState.PowerUp)
             {
                 m_ControlItem.SubItems[1].ForeColor = Color.DarkOrange;
                 m_ControlItem.SubItems[1].Text = GlobalResources.PowerUp;
@@ -760,20 +760,20 @@ namespace QuataTro.UI.LS2100
 
                 IVariable var;
 
-                int intValue;
+                int controlStateCode;
                 Color valueColor;
                 string valueText;
-                int intValue2;
-                int intValue3;
-                int intValue4;
-                int intValue5;
-                int intValue6;
-                int intValue7;
-                float floatValue;
-                string stringText;
-                float floatValue2;
-                string stringText2;
-                uint uitVal = 0;
+                int heartBeat;
+                int majorRevision;
+                int minorRevision;
+                int ddrRevision;
+                int designatedController;
+                int isSynced;
+                float idleTime;
+                string idleTimeText;
+                float frameIdleTime;
+                string frameIdleTimeText;
+                uint controllerSeconds = 0;
 
                 foreach (
                     ILiveValueSample sample in samples)
@@ -851,13 +851,13 @@ namespace QuataTro.UI.LS2100
                             {
                                 // Reached only while the heartbeat is Incrementing, because the
                                 // branch above always ends with break.
-                                intValue = (int)sample.ToInt64(0);
+                                controlStateCode = (int)sample.ToInt64(0);
                                 valueText =
-                                    ControlStateInfo(intValue, out valueColor);
+                                    ControlStateInfo(controlStateCode, out valueColor);
                                 if (valueText == "")
                                 {
                                     m_ControlItem.SubItems[1].Text =
-                                        intValue.ToString();
+                                        controlStateCode.ToString();
                                 }
                                 else
                                 {
@@ -871,7 +871,7 @@ namespace QuataTro.UI.LS2100
 
                         case "ControllerStateHeartbeat_R":
                             {
-                                intValue2 = (int)sample.ToInt64(0);
+                                heartBeat = (int)sample.ToInt64(0);
                                 // Any bit under ValidCountMask means the sample is not valid, so
                                 // the heartbeat is marked NotHealthy. This forces a trip for the
                                 // tick and blanks or holds the dependent rows.
@@ -890,7 +890,7 @@ namespace QuataTro.UI.LS2100
                                     // always counts as NotIncrementing and raises a warning. Any
                                     // change counts, including a wrap or a drop.
                                     if (m_HeartBeat_R != -1 &&
-                                        intValue2 != m_HeartBeat_R)
+                                        heartBeat != m_HeartBeat_R)
                                     {
                                         m_HeartBeat_R_OK =
                                             HeartBeatState.Incrementing;
@@ -908,7 +908,7 @@ namespace QuataTro.UI.LS2100
                                     (sample, 0, "", false);
                                 // Stored after the comparison so that the next tick compares
                                 // against this sample.
-                                m_HeartBeat_R = intValue2;
+                                m_HeartBeat_R = heartBeat;
 
                                 m_HeartBeatItem.SubItems[1].Text = textValue;
                                 m_HeartBeatItem.SubItems[1].ForeColor =
@@ -920,14 +920,14 @@ namespace QuataTro.UI.LS2100
                             if (m_HeartBeat_R_OK ==
                                 HeartBeatState.Incrementing)
                             {
-                                intValue3 = (int)sample.ToInt64(0);
+                                majorRevision = (int)sample.ToInt64(0);
                                 // Zero is treated as a mismatch even when it equals the device
                                 // value, so an unset revision never shows as equal. A major
                                 // mismatch sets paramUnequal, which keeps the minor check below
                                 // from overwriting the red text.
                                 if ((int)Device.MajorRevision.Seconds !=
-                                    intValue3 ||
-                                    intValue3 == 0)
+                                    majorRevision ||
+                                    majorRevision == 0)
                                 {
                                     m_EqualityItem.SubItems[1].Text =
                                         GlobalResources.MajorDifference;
@@ -947,15 +947,15 @@ namespace QuataTro.UI.LS2100
                             if (m_HeartBeat_R_OK ==
                                 HeartBeatState.Incrementing)
                             {
-                                intValue4 = (int)sample.ToInt64(0);
+                                minorRevision = (int)sample.ToInt64(0);
                                 // The result depends on the sample order. paramUnequal is only set
                                 // if MajorRevision_R came earlier in this same batch. The
                                 // Equal/NotEqual text here is written only when no major
                                 // difference was found.
                                 if (!paramUnequal &&
                                     ((int)Device.MinorRevision.Seconds !=
-                                    intValue4 ||
-                                    intValue4 == 0))
+                                    minorRevision ||
+                                    minorRevision == 0))
                                 {
                                     m_EqualityItem.SubItems[1].Text =
                                         GlobalResources.NotEqual;
@@ -984,11 +984,11 @@ namespace QuataTro.UI.LS2100
                             if (m_HeartBeat_R_OK ==
                                 HeartBeatState.Incrementing)
                             {
-                                intValue5 = (int)sample.ToInt64(0);
+                                ddrRevision = (int)sample.ToInt64(0);
                                 // Zero counts as not equal, as with the controller revisions.
                                 if ((int)Device.DynamicDataRecorders.DdrRevision.Seconds !=
-                                    intValue5 ||
-                                    intValue5 == 0)
+                                    ddrRevision ||
+                                    ddrRevision == 0)
                                 {
                                     m_DdrRevisionItem.SubItems[1].Text =
                                         GlobalResources.NotEqual;
@@ -1013,10 +1013,10 @@ namespace QuataTro.UI.LS2100
                         case "DesignatedController_R":
                             if (m_HeartBeat_R_OK == HeartBeatState.Incrementing)
                             {
-                                intValue6 = (int)sample.ToInt64(0);
+                                designatedController = (int)sample.ToInt64(0);
                                 // Only value 1 maps to the R controller. Any other value is shown
                                 // as Unknown in red but does not change the alert level.
-                                if (intValue6 == 1)
+                                if (designatedController == 1)
                                 {
                                     m_DesignatedControllerItem.SubItems[1].Text = LS2100ComponentUIResources.RController;
                                     m_DesignatedControllerItem.SubItems[1].ForeColor = Color.Green;
@@ -1036,8 +1036,8 @@ namespace QuataTro.UI.LS2100
                         case "Is_Synced_R":
                             if (m_HeartBeat_R_OK == HeartBeatState.Incrementing)
                             {
-                                intValue7 = (int)sample.ToInt64(0);
-                                if (intValue7 == 1)
+                                isSynced = (int)sample.ToInt64(0);
+                                if (isSynced == 1)
                                 {
                                     m_FrameSyncItem.SubItems[1].Text = GlobalResources.Yes;
                                     m_FrameSyncItem.SubItems[1].ForeColor = Color.Green;
@@ -1086,17 +1086,17 @@ namespace QuataTro.UI.LS2100
                         case "IdleTime_R":
                             if (m_HeartBeat_R_OK == HeartBeatState.Incrementing)
                             {
-                                floatValue = (float)sample.ToDouble(0);
-                                stringText =
-                                    string.Format("{0:00.0}", floatValue);
+                                idleTime = (float)sample.ToDouble(0);
+                                idleTimeText =
+                                    string.Format("{0:00.0}", idleTime);
 
                                 m_SystemIdleItem.SubItems[1].Text =
-                                    stringText;
+                                    idleTimeText;
                                 // System idle below 10 and frame idle below 20 (see
                                 // FrameIdleTime_R) are warnings. Both are shown with one decimal
                                 // place, for example 7.25 shows as "07.3" or "07.2" depending on
                                 // rounding.
-                                if (floatValue < 10)
+                                if (idleTime < 10)
                                 {
                                     m_SystemIdleItem.SubItems[1].ForeColor =
                                         Color.DarkOrange;
@@ -1117,14 +1117,14 @@ namespace QuataTro.UI.LS2100
                         case "FrameIdleTime_R":
                             if (m_HeartBeat_R_OK == HeartBeatState.Incrementing)
                             {
-                                floatValue2 = (float)sample.ToDouble(0);
-                                stringText2 =
-                                    string.Format("{0:00.0}", floatValue2);
+                                frameIdleTime = (float)sample.ToDouble(0);
+                                frameIdleTimeText =
+                                    string.Format("{0:00.0}", frameIdleTime);
                                 m_FrameIdleItem.SubItems[1].Text =
-                                    stringText2;
+                                    frameIdleTimeText;
                                 // The frame idle warning threshold is 20, which is stricter than
                                 // the system idle threshold.
-                                if (floatValue2 < 20)
+                                if (frameIdleTime < 20)
                                 {
                                     m_FrameIdleItem.SubItems[1].ForeColor =
                                         Color.DarkOrange;
@@ -1160,8 +1160,8 @@ namespace QuataTro.UI.LS2100
                             if (m_HeartBeat_R_OK ==
                                 HeartBeatState.Incrementing)
                             {
-                                uitVal = (uint)sample.ToInt64(0);
-                                time = new TimeType(uitVal);
+                                controllerSeconds = (uint)sample.ToInt64(0);
+                                time = new TimeType(controllerSeconds);
                                 // TimeType is built from the controller's seconds count and shown
                                 // in local time. The cast to uint keeps the low 32 bits of the
                                 // sample.
@@ -1234,7 +1234,7 @@ namespace QuataTro.UI.LS2100
             IVariable var;
             int column;
             ConnectedController connectedController;
-            uint intValue;
+            uint ctrlStat;
 
             foreach (
                 ILiveValueSample sample in dspSamples)
@@ -1249,20 +1249,20 @@ namespace QuataTro.UI.LS2100
                 switch (var.Name)
                 {
                     case "Ctrl_Stat":
-                        intValue = (uint)sample.ToInt64(0);
+                        ctrlStat = (uint)sample.ToInt64(0);
                         m_RunStateItem.SubItems[column].Text =
                            GlobalResources.NotReady;
                         m_RunStateItem.SubItems[column].ForeColor = Color.DarkOrange;
                         // The bits are checked from lowest to highest, so bit 2 (Running)
                         // overwrites bit 1 (Ready). For example, 3 shows Running, 1 shows Ready
                         // and 0 stays NotReady.
-                        if ((intValue & 1u) == 1u)
+                        if ((ctrlStat & 1u) == 1u)
                         {
                             m_RunStateItem.SubItems[column].Text =
                                 GlobalResources.Ready;
                             m_RunStateItem.SubItems[column].ForeColor = Color.Green;
                         }
-                        if ((intValue & 2u) == 2u)
+                        if ((ctrlStat & 2u) == 2u)
                         {
                             m_RunStateItem.SubItems[column].Text =
                                  GlobalResources.Running;
@@ -1270,14 +1270,14 @@ namespace QuataTro.UI.LS2100
                         }
 
                         // Failed Takes precedence over Alarm
-                        if ((intValue & 4u) == 4u)
+                        if ((ctrlStat & 4u) == 4u)
                         {
                             m_FaultStateItem.SubItems[column].ForeColor = Color.Red;
                             m_FaultStateItem.SubItems[column].Text =
                                 GlobalResources.Trip;
                             statusFault = true;
                         }
-                        else if ((intValue & 8u) == 8u)
+                        else if ((ctrlStat & 8u) == 8u)
                         {
                             m_FaultStateItem.SubItems[column].ForeColor = Color.DarkOrange;
                             m_FaultStateItem.SubItems[column].Text =

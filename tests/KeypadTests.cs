@@ -264,7 +264,7 @@ namespace LS2100.Tests
 
 			public static void PressConnect(LS2100Keypad keypad)
 			{
-				Invoke(keypad, "toolBar1_ButtonClick", null, null);
+				Invoke(keypad, "toolBarConnect_ButtonClick", null, null);
 			}
 
 			private static void Invoke(object target, string method, params object[] args)
