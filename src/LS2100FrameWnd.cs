@@ -2372,7 +2372,6 @@ namespace QuataTro.UI.LS2100 {
 			if(!(flags is UpdateFlag) || flags == null) {
 				return;
 			}
-			UpdateFlag uf = (UpdateFlag) flags;
 			NetworkComponentProxy ncp = hint as NetworkComponentProxy;
 			PropertyDescriptor pd = sender as PropertyDescriptor;
 			if(ncp != null && pd != null) {
@@ -2541,8 +2540,7 @@ namespace QuataTro.UI.LS2100 {
 			m_Metaview.ParentVector = this;
 			m_Metaview.Host = new QuataTro.UI.Dsp.DspMetaViewHost(ComponentDoc, false);
 			ComponentDoc.AddView(m_Metaview);
-			var dspMetaFileList = Device.DspConfig.DspBlockDiagram.DspMetaFileList;
-			foreach(IDspMetaFile file in dspMetaFileList) {
+			foreach(IDspMetaFile file in Device.DspConfig.DspBlockDiagram.DspMetaFileList) {
 				if (Device.DspConfig.IsDrawingOrMenuEnabled(file.Name)) {
 					string diagramPath = Path.Combine(Device.DspConfig.DspDirectoryPath, file.Name + ".wmf");
 					m_sDiagramRoot = diagramPath;

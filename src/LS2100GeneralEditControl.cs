@@ -536,7 +536,6 @@ namespace QuataTro.UI.LS2100
             // rather than rebuilt.
             if (DetailView != null && DetailView is Panel)
             {
-                protectNotice = (Panel)DetailView;
                 return;
             }
 

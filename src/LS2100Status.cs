@@ -353,7 +353,7 @@ namespace QuataTro.UI.LS2100
         }
         ConnectedController m_ConnectedController = ConnectedController.NotConnected;
         int m_NumberOfUnhealthyTicks = 0;
-        HeartBeatState m_HeartBeat_R_OK = 0;
+        HeartBeatState m_HeartBeat_R_OK = HeartBeatState.NotHealthy;
         /// <summary>
         /// Rebuilds all columns and rows and creates new item objects, so the row fields always
         /// refer to the items now in the list. Every row gets one empty value cell at index 1,
