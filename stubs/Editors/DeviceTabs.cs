@@ -77,7 +77,7 @@ namespace QuataTro.UI.SoftwareTree
 					return null;
 				}
 				string text = m_Tree.SelectedNode == null ? m_Prefix : m_Prefix + "/Program:" + m_Tree.SelectedNode.Text;
-				return new Locator(text) as ILocatable;
+				return new Locator(text);
 			}
 		}
 	}

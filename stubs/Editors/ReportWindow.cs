@@ -37,7 +37,7 @@ namespace QuataTro.UI.Dsp
 				return null;
 			}
 			Locator loc = string.IsNullOrEmpty(segment) ? device.Location : new Locator(device.Location + "/" + segment);
-			return loc as ILocatable;
+			return loc;
 		}
 
 		/// <summary>Docks a button row at the bottom of a dialog: the action button, then a button

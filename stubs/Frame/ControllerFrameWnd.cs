@@ -72,7 +72,7 @@ namespace QuataTro.UI.Controller
 					m_Connection.ConnectionEvent -= new ConnectionEvent(OnConnectionEvent);
 				m_Device = value;
 				m_Doc.Device = value as ILS2100Device;
-				m_Connection = value != null ? (object)value.DeviceConnection as IComboDeviceConnection : null;
+				m_Connection = value != null ? value.DeviceConnection : null;
 				if (m_Connection != null)
 					m_Connection.ConnectionEvent += new ConnectionEvent(OnConnectionEvent);
 				if (TheDevice != null && ErrorContext != null)

@@ -192,7 +192,7 @@ namespace QuataTro.UI.Sys
 		/// <summary>Brings the log tab (or, with false, the status tab) to the front.</summary>
 		public void ActivateLogTab(bool activate = true)
 		{
-			SelectedTab = activate ? m_LogTab : (TabPage)m_StatusTab;
+			SelectedTab = activate ? m_LogTab : m_StatusTab;
 		}
 
 		/// <summary>Passes a document update on to the status tab's child controls.</summary>

@@ -102,7 +102,7 @@ namespace QuataTro.Util
 				StringBuilder text = new StringBuilder();
 				for (TreeNode node = SelectedNode; node != null; node = node.Parent)
 					text.Insert(0, (node.Parent != null ? "/" : "") + "Node:" + node.Text);
-				return new Locator(text.ToString()) as ILocatable;
+				return new Locator(text.ToString());
 			}
 		}
 

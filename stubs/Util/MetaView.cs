@@ -150,7 +150,7 @@ namespace QuataTro.Util
 			get
 			{
 				string name = m_Path == null ? "" : Path.GetFileNameWithoutExtension(m_Path);
-				return new Locator("Metaview:" + name) as ILocatable;
+				return new Locator("Metaview:" + name);
 			}
 		}
 
