@@ -252,7 +252,7 @@ namespace QuataTro.UI.LS2100
 
 				if (comboBoxVersion.Items.Count > 0)
 				{
-					// The newest version is found by ordinal-culture string comparison, so "10.0"
+					// The newest version is found by culture-sensitive string comparison, so "10.0"
 					// sorts below "9.0".
 					string max = this.comboBoxVersion.Items[0].ToString();
 					foreach (string item in comboBoxVersion.Items)

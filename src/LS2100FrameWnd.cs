@@ -2292,8 +2292,8 @@ namespace QuataTro.UI.LS2100 {
 			// Product help path is DspDirectoryPath\ProductVersion\ followed by the device's help
 			// file name. Help is per product version.
 			string sHelpFileName = System.IO.Path.Combine(Device.DspConfig.DspDirectoryPath, Device.ProductVersion);
-			string sLocalization = Device.ProductHelpFile();
-			sHelpFileName = System.IO.Path.Combine(sHelpFileName, sLocalization);
+			string sHelpFile = Device.ProductHelpFile();
+			sHelpFileName = System.IO.Path.Combine(sHelpFileName, sHelpFile);
 			try {
 				System.Diagnostics.Process.Start(sHelpFileName);
 			}

@@ -50,7 +50,7 @@ namespace QuataTro.UI.LS2100
 
             // See which new upgrade versions are available
             m_NewerVersions = new ArrayList();
-            // Version strings are compared with ordinal culture-sensitive string comparison, not
+            // Version strings are compared with culture-sensitive string comparison, not
             // numerically; for example "10.0" sorts before "9.0" and would not be offered.
             string[] versions = InstallInfo.SubTypeVersions( ComponentType.LS2100Device.ToString(), m_Device.ProductSubType );
             string currentVersion = m_Device.ProductVersion;
